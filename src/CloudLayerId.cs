@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Identifies one of two cloud layers.
+/// </summary>
+public enum CloudLayerId { Zero, One };
