@@ -800,7 +800,7 @@ internal class CarStateOnSpline : FSM_State<Car>
                 }
                 
                 if (m_fsm.m_gamemode && m_fsm.m_gamemode.enabled)
-                    m_fsm.RecordAction(m_fsm.m_currentSplineSide == SplineSide.Above ? ReplayAction.spline_reverse_below : ReplayAction.spline_reverse_above);
+                    m_fsm.RecordAction(m_fsm.m_currentSplineSide == SplineSide.Above ? ReplayAction.side_up : ReplayAction.side_down);
             }
             else
             {

@@ -351,7 +351,7 @@ public class Game : Singleton<Game>
 			if (currentU.m_levels[l].m_unlocked)
 				break;
 
-			if (((currentUDEF.levels[l].access == AccessType.progress) || (currentUDEF.levels[l].access == AccessType.always)))
+			if (((currentUDEF.levels[l].access == AccessType.progress) || (currentUDEF.levels[l].access == AccessType.free)))
 			{
 				currentU.m_levels[l].m_unlocked = true;
 				m_account_dirty = true;
@@ -374,7 +374,7 @@ public class Game : Singleton<Game>
 				if (currentU.m_levels[l].m_unlocked)
 					return;
 
-				if (((currentUDEF.levels[l].access == AccessType.progress) || (currentUDEF.levels[l].access == AccessType.always)))
+				if (((currentUDEF.levels[l].access == AccessType.progress) || (currentUDEF.levels[l].access == AccessType.free)))
 				{
 					currentU.m_levels[l].m_unlocked = true;
 					m_account_dirty = true;

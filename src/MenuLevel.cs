@@ -32,7 +32,7 @@ public class MenuLevel : MonoBehaviour
 		if ( string.IsNullOrEmpty( lb ) ) {
 			// Fallback scene name built from the indices, e.g. universe 1, level 4, race gives
 			// "001_004_r".
-			lb = string.Format( "{0:000}_{1:000}", iu, il ) + ( ld.type == Stockage.LevelType.game_over ? "_g" : "_r" );
+			lb = string.Format( "{0:000}_{1:000}", iu, il ) + ( ld.type == Stockage.LevelType.artifact ? "_g" : "_r" );
 		}
 
 		// le level n'a pas de replay asocié

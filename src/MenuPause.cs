@@ -112,7 +112,7 @@ public class MenuPause : MonoBehaviour
 				pause( false );
 				// The pause must be released before a new scene loads, or the time mode would
 				// carry over.
-				Game.Instance.load_level( "menus en" );
+				Game.Instance.load_level( "Menus en" );
 				return;
 			case "restartPause":
 				pause( false );

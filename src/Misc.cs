@@ -267,6 +267,26 @@ public static class Misc
 		return default(T);
 	}
 
+	// Union of the bounds of every renderer in the hierarchy; false when there is none
+	public static bool get_bounds(Transform root, out Bounds bounds)
+	{
+		bounds = new Bounds();
+		bool found = false;
+		foreach (Renderer r in root.GetComponentsInChildren<Renderer>())
+		{
+			if (found)
+			{
+				bounds.Encapsulate(r.bounds);
+			}
+			else
+			{
+				bounds = r.bounds;
+				found = true;
+			}
+		}
+		return found;
+	}
+
 	public static bool IsInSphere(Vector3 spherePos, Vector3 objectPos, float radius)
 	{
 		Vector3 distance = spherePos - objectPos;

@@ -1,0 +1,20 @@
+// Stand-in for the game engine's Vector4 (UnityEngine): the four-float constructor the game uses
+// to fill matrix rows.
+namespace UnityEngine
+{
+    public struct Vector4
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public Vector4(float x, float y, float z, float w)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+            this.w = w;
+        }
+    }
+}
