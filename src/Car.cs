@@ -228,7 +228,7 @@ public class Car : FSM<Car>
     void Start()
     {
         m_fx = gameObject.GetComponentInChildren<CarFx>();
-        try { m_gamemode = Singleton<Main>.Instance.GetComponent<mode_course>(); }
+        try { m_gamemode = Singleton<Main>.Instance.GetComponent<mode_interface>(); }
         catch { }
         int i = 0;
         m_subAnimation = GetComponentInChildren<Animation>();

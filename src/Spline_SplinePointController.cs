@@ -622,11 +622,11 @@ public class Spline_SplinePointController : MonoBehaviour {
 		float end;
 		bool increasing = true;
 		if (endMoveDistanceOnSpline > startMoveDistanceOnSpline) {
-			increasing = false;
+			increasing = true;
 			start = startMoveDistanceOnSpline;
 			end = endMoveDistanceOnSpline;
 		} else {
-			increasing = true;
+			increasing = false;
 			start = endMoveDistanceOnSpline;
 			end = startMoveDistanceOnSpline;
 		}

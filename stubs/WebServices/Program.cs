@@ -1,4 +1,4 @@
-// Stand-in for the game's web services: command line entry, serves until Enter or Ctrl-C.
+// Stand-in for the game's web services: command line entry, serves until Ctrl-C (or kill).
 using System;
 using System.Threading;
 
@@ -20,15 +20,8 @@ namespace WebServices
 				e.Cancel = true;
 				quit.Set();
 			};
-			// Enter stops it; end of input (stdin closed) does not.
-			Thread input = new Thread(delegate()
-			{
-				if (Console.In.ReadLine() != null)
-					quit.Set();
-			});
-			input.IsBackground = true;
-			input.Start();
-
+			// Standard input is not read: a program started in the background (`&`) that reads the
+			// terminal is stopped by the shell.
 			quit.WaitOne();
 			server.Stop();
 		}
