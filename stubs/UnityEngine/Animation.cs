@@ -82,11 +82,6 @@ namespace UnityEngine
             m_playing = animation;
         }
 
-        public bool IsPlaying(string name)
-        {
-            return m_playing != null && m_playing == name;
-        }
-
         public IEnumerator GetEnumerator()
         {
             return States().GetEnumerator();

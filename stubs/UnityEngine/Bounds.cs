@@ -45,15 +45,6 @@ namespace UnityEngine
             Encapsulate(bounds.max);
         }
 
-        /// <summary>True when the point is inside or on the box.</summary>
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x &&
-                   point.y >= lo.y && point.y <= hi.y &&
-                   point.z >= lo.z && point.z <= hi.z;
-        }
-
         /// <summary>The squared distance from the point to the box; 0 inside.</summary>
         public float SqrDistance(Vector3 point)
         {

@@ -23,13 +23,11 @@ namespace UnityEngine
 
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
         public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
         public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
         public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
-        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         /// <summary>Equal when the colours, as 4D points, are closer than 1e-5 (as the engine compares).</summary>
         public static bool operator ==(Color lhs, Color rhs)

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        // Destroys every object (no messages), forgets prefabs, assets, scenes, pending loads, coroutines,
+        // Destroys every object (no messages), forgets prefabs, scenes, pending loads, coroutines,
         // Invokes, time, input and the quit request, and reloads PlayerPrefs.
         public static void Reset()
         {
@@ -28,11 +28,6 @@ namespace UnityEngine
             go.m_templateRoot = true;
             Resources.s_registry[path] = go;
             return go;
-        }
-
-        public static void RegisterAsset(string path, Object asset)
-        {
-            Resources.s_registry[path] = asset;
         }
 
         // One frame: time, input, Start, Update, coroutines, Invokes, LateUpdate, OnGUI, destroys, scene load.

@@ -1,5 +1,5 @@
 // Stand-in for the game engine's Matrix4x4 (UnityEngine): the fields mRC (row R, column C), SetRow
-// the game uses, and the transforms the other stand-in files build (TRS, products, inverse).
+// the game uses, and the transforms the other stand-in files build (TRS, products).
 using System;
 
 namespace UnityEngine
@@ -59,39 +59,6 @@ namespace UnityEngine
             return m;
         }
 
-        /// <summary>Transforms a point with the full matrix (projective divide included).</summary>
-        public Vector3 MultiplyPoint(Vector3 v)
-        {
-            float x = m00 * v.x + m01 * v.y + m02 * v.z + m03;
-            float y = m10 * v.x + m11 * v.y + m12 * v.z + m13;
-            float z = m20 * v.x + m21 * v.y + m22 * v.z + m23;
-            float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
-            if (w != 0f && w != 1f)
-            {
-                float inv = 1f / w;
-                return new Vector3(x * inv, y * inv, z * inv);
-            }
-            return new Vector3(x, y, z);
-        }
-
-        /// <summary>Transforms a point with the affine part of the matrix.</summary>
-        public Vector3 MultiplyPoint3x4(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z + m03,
-                m10 * v.x + m11 * v.y + m12 * v.z + m13,
-                m20 * v.x + m21 * v.y + m22 * v.z + m23);
-        }
-
-        /// <summary>Transforms a direction (no translation).</summary>
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             double[] x = a.ToArray();
@@ -105,37 +72,6 @@ namespace UnityEngine
                     r[i * 4 + j] = s;
                 }
             return FromArray(r);
-        }
-
-        /// <summary>The inverse matrix (cofactors over the determinant); all zeros when it has none.</summary>
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                double[] m = ToArray();
-                double[] inv = new double[16];
-                inv[0] = m[5] * m[10] * m[15] - m[5] * m[11] * m[14] - m[9] * m[6] * m[15] + m[9] * m[7] * m[14] + m[13] * m[6] * m[11] - m[13] * m[7] * m[10];
-                inv[4] = -m[4] * m[10] * m[15] + m[4] * m[11] * m[14] + m[8] * m[6] * m[15] - m[8] * m[7] * m[14] - m[12] * m[6] * m[11] + m[12] * m[7] * m[10];
-                inv[8] = m[4] * m[9] * m[15] - m[4] * m[11] * m[13] - m[8] * m[5] * m[15] + m[8] * m[7] * m[13] + m[12] * m[5] * m[11] - m[12] * m[7] * m[9];
-                inv[12] = -m[4] * m[9] * m[14] + m[4] * m[10] * m[13] + m[8] * m[5] * m[14] - m[8] * m[6] * m[13] - m[12] * m[5] * m[10] + m[12] * m[6] * m[9];
-                inv[1] = -m[1] * m[10] * m[15] + m[1] * m[11] * m[14] + m[9] * m[2] * m[15] - m[9] * m[3] * m[14] - m[13] * m[2] * m[11] + m[13] * m[3] * m[10];
-                inv[5] = m[0] * m[10] * m[15] - m[0] * m[11] * m[14] - m[8] * m[2] * m[15] + m[8] * m[3] * m[14] + m[12] * m[2] * m[11] - m[12] * m[3] * m[10];
-                inv[9] = -m[0] * m[9] * m[15] + m[0] * m[11] * m[13] + m[8] * m[1] * m[15] - m[8] * m[3] * m[13] - m[12] * m[1] * m[11] + m[12] * m[3] * m[9];
-                inv[13] = m[0] * m[9] * m[14] - m[0] * m[10] * m[13] - m[8] * m[1] * m[14] + m[8] * m[2] * m[13] + m[12] * m[1] * m[10] - m[12] * m[2] * m[9];
-                inv[2] = m[1] * m[6] * m[15] - m[1] * m[7] * m[14] - m[5] * m[2] * m[15] + m[5] * m[3] * m[14] + m[13] * m[2] * m[7] - m[13] * m[3] * m[6];
-                inv[6] = -m[0] * m[6] * m[15] + m[0] * m[7] * m[14] + m[4] * m[2] * m[15] - m[4] * m[3] * m[14] - m[12] * m[2] * m[7] + m[12] * m[3] * m[6];
-                inv[10] = m[0] * m[5] * m[15] - m[0] * m[7] * m[13] - m[4] * m[1] * m[15] + m[4] * m[3] * m[13] + m[12] * m[1] * m[7] - m[12] * m[3] * m[5];
-                inv[14] = -m[0] * m[5] * m[14] + m[0] * m[6] * m[13] + m[4] * m[1] * m[14] - m[4] * m[2] * m[13] - m[12] * m[1] * m[6] + m[12] * m[2] * m[5];
-                inv[3] = -m[1] * m[6] * m[11] + m[1] * m[7] * m[10] + m[5] * m[2] * m[11] - m[5] * m[3] * m[10] - m[9] * m[2] * m[7] + m[9] * m[3] * m[6];
-                inv[7] = m[0] * m[6] * m[11] - m[0] * m[7] * m[10] - m[4] * m[2] * m[11] + m[4] * m[3] * m[10] + m[8] * m[2] * m[7] - m[8] * m[3] * m[6];
-                inv[11] = -m[0] * m[5] * m[11] + m[0] * m[7] * m[9] + m[4] * m[1] * m[11] - m[4] * m[3] * m[9] - m[8] * m[1] * m[7] + m[8] * m[3] * m[5];
-                inv[15] = m[0] * m[5] * m[10] - m[0] * m[6] * m[9] - m[4] * m[1] * m[10] + m[4] * m[2] * m[9] + m[8] * m[1] * m[6] - m[8] * m[2] * m[5];
-                double det = m[0] * inv[0] + m[1] * inv[4] + m[2] * inv[8] + m[3] * inv[12];
-                if (det == 0.0 || double.IsNaN(det) || double.IsInfinity(det)) return new Matrix4x4();
-                double invDet = 1.0 / det;
-                for (int i = 0; i < 16; i++) inv[i] *= invDet;
-                return FromArray(inv);
-            }
         }
 
         // Row-major: element (r, c) at r * 4 + c.

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Resources: the prefabs and assets the host registered under a path.
+// Stand-in for the engine's Resources: the prefabs the host registered under a path.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         internal static Dictionary<string, Object> s_registry = new Dictionary<string, Object>();
 
-        // The prefab template (out of the scene) or asset of that path, or null.
+        // The prefab template (out of the scene) of that path, or null.
         public static Object Load(string path)
         {
             Object found;

@@ -39,11 +39,6 @@ namespace UnityEngine
             }
         }
 
-        public void Normalize()
-        {
-            this = normalized;
-        }
-
         /// <summary>The angle in degrees (0..180) between two vectors.</summary>
         public static float Angle(Vector3 from, Vector3 to)
         {
