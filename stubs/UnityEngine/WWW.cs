@@ -12,6 +12,8 @@ namespace UnityEngine
         static readonly HttpClient s_client = new HttpClient();
 
         volatile bool m_done;
+        Task m_task;
+        int m_waitedFrame = -1;
         string m_error;
         byte[] m_bytes = new byte[0];
 
@@ -25,7 +27,21 @@ namespace UnityEngine
             Start(url, form);
         }
 
-        public bool isDone { get { return m_done; } }
+        // In the engine's player a frame lasts about 1/60 s of real time, so a request to this machine
+        // ends within a frame or two; frames here run faster than that, so a running request is given
+        // that time (once per frame) before isDone answers.
+        public bool isDone
+        {
+            get
+            {
+                if (!m_done && m_task != null && m_waitedFrame != Time.frameCount)
+                {
+                    m_waitedFrame = Time.frameCount;
+                    m_task.Wait(TimeSpan.FromSeconds(1.0 / 60));
+                }
+                return m_done;
+            }
+        }
         public float progress { get { return m_done ? 1f : 0f; } }
         public string error { get { return m_error; } }
         public byte[] bytes { get { return m_bytes; } }
@@ -48,7 +64,7 @@ namespace UnityEngine
                 request.Content = new ByteArrayContent(form.Body());
                 request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse("multipart/form-data; boundary=" + form.m_boundary);
             }
-            Task.Run(async () =>
+            m_task = Task.Run(async () =>
             {
                 try
                 {
