@@ -3,22 +3,12 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestEnv;
 
 // Job 26 (part): the debug tools DebugIput with Main_InputManager, DebugSegment, DebugSegmentInter,
 // DebugSplineInter, DebugDeathMap.
 public class DebugToolsTests
 {
-	// what the engine printed while the action ran
-	static string Log(Action action)
-	{
-		TextWriter old = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(old); }
-		return log.ToString();
-	}
-
 	static int Spheres()
 	{
 		return EngineHost.SceneObjects().Count(go => go.name == "Sphere(Clone)" && go);

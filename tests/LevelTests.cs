@@ -2,6 +2,7 @@ using System.IO;
 using Stockage;
 using UnityEngine;
 using Xunit;
+using static TestEnv;
 
 // Jobs 11-16: the levels played from the player. The first level (001_001_g) is the loop: two artefacts
 // on the car's side, a big one on the other side (4 needed). 002_001_g is an open track ending in the void:
@@ -9,27 +10,6 @@ using Xunit;
 // obstacle on the car's side.
 public class LevelTests
 {
-	// a fresh data folder holding the account the test saves (the game's own account manager), then the boot
-	static void Boot(System.Action<Account> setup = null)
-	{
-		TestEnv.Fresh();
-		if (setup != null)
-		{
-			Account a = AccountManager.Create();
-			setup(a);
-			AccountManager.Save(a);
-		}
-		Program.Boot();
-		Program.Run("wait 15");
-	}
-
-	static string Run(string command)
-	{
-		string answer = Program.Run(command);
-		Assert.DoesNotContain("no visible item", answer);
-		return answer;
-	}
-
 	// from the home menu to a level tile
 	static string Play(int planet, int level)
 	{

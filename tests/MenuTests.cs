@@ -2,30 +2,14 @@ using System.IO;
 using Stockage;
 using UnityEngine;
 using Xunit;
+using static TestEnv;
 
 // Jobs 1-10 and 19: the player boots the game and runs its menus and shop.
 public class MenuTests
 {
-	// a fresh data folder holding the account the test saves (the game's own account manager), then the boot
-	static string Boot(System.Action<Account> setup = null)
-	{
-		string dir = TestEnv.Fresh();
-		if (setup != null)
-		{
-			Account a = AccountManager.Create();
-			setup(a);
-			AccountManager.Save(a);
-		}
-		Program.Boot();
-		Program.Run("wait 15");
-		return dir;
-	}
-
 	static string Click(string name)
 	{
-		string answer = Program.Run("click " + name);
-		Assert.DoesNotContain("no visible item", answer);
-		return answer;
+		return Run("click " + name);
 	}
 
 	static bool Shown(string name)

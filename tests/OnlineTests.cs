@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using Stockage;
 using UnityEngine;
 using Xunit;
+using static TestEnv;
 
 // Jobs 1 (log-in, catalogue download), 16 (score and replay upload) and 18 (races online), played from
 // the player against the web services stand-in, started here on a free port.
@@ -26,44 +27,11 @@ public class OnlineTests
 		return server;
 	}
 
-	// what the game printed while the action ran
-	static string Log(Action action)
-	{
-		TextWriter old = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(old); }
-		return log.ToString();
-	}
-
 	// a fresh data folder for that user (its id in userid.db, an account set up by the game's own
 	// account manager), the game pointed at the server (none: no network), then the boot
 	static string Boot(WebServices.Server server, int user, Action<Account> setup = null)
 	{
-		string dir = TestEnv.Fresh();
-		File.WriteAllText(Path.Combine(dir, "userid.db"), user.ToString());
-		if (setup != null)
-		{
-			Account a = AccountManager.Create();
-			a.m_user_id = user;
-			setup(a);
-			AccountManager.Save(a);
-		}
-		if (server != null)
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + server.Port);
-		return Log(delegate
-		{
-			Program.Boot();
-			Program.Run("wait 15");
-		});
-	}
-
-	static string Run(string command)
-	{
-		string answer = Program.Run(command);
-		Assert.DoesNotContain("no visible item", answer);
-		return answer;
+		return Log(() => TestEnv.Boot(setup, user, server == null ? null : "http://127.0.0.1:" + server.Port));
 	}
 
 	static string Text(string name)
