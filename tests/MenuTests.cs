@@ -41,12 +41,7 @@ public class MenuTests
 	[Fact]
 	public void Boot_TakesTheUserIdFileAndItsSavedAccount()
 	{
-		Boot(a =>
-		{
-			a.m_user_id = 7;
-			a.m_coins = 1234;
-			File.WriteAllText(Path.Combine(Application.persistentDataPath, "userid.db"), "7");
-		});
+		Boot(a => a.m_coins = 1234, 7);
 		Assert.Equal(7, Acc.m_user_id);
 		Assert.Equal("1,234", Text("argent-dynamique"));
 	}
