@@ -610,7 +610,7 @@ public class Game : Singleton<Game>
 
 	private IEnumerator catalogue_du_web()
 	{
-		WWW www = new WWW("http://webservices.catalog-host.example/catalogue/getDb/catalog");
+		WWW www = new WWW("https://webservices.catalog-host.example/catalogue/getDb/catalog");
 		yield return www;
 
 		// ok, we've got the file

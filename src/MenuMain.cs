@@ -11,7 +11,7 @@ public class MenuMain : MonoBehaviour
 		Game.Create();
 
 		/// music
-		AudioListener.pause = Game.Instance.m_account.m_mute;
+		AudioListener.volume = Game.Instance.m_account.m_mute ? 0 : 1;
 		UI.Item( "musique" ).enabled = ! Game.Instance.m_account.m_mute;
 		UI.Item( "musiqueOFF" ).enabled = Game.Instance.m_account.m_mute;
 

@@ -170,8 +170,7 @@ public class MenuRace : MonoBehaviour {
 	
 	
 	/// <summary>
-	/// The handler is added on every enable but removed only in OnDestroy, so repeated enables add
-	/// it more than once.
+	/// The handler is added on every enable and removed on disable, so it is registered once.
 	/// </summary>
 	void on_enable()
 	{
@@ -180,6 +179,11 @@ public class MenuRace : MonoBehaviour {
 		ServerSimulation.Instance.ev_random_proposal += HandleServerSimulationInstanceev_random_proposal;
 		
 		first_random_download();
+	}
+	
+	void on_disable()
+	{
+		ServerSimulation.Instance.ev_random_proposal -= HandleServerSimulationInstanceev_random_proposal;
 	}
 	
 	void OnDestroy()

@@ -423,7 +423,7 @@ public class MenuShop : MonoBehaviour
 		foreach(string product in products)
 		{
 		  Catalogue.Good good = find_good(product);
-		  ret += good.name + ", ";
+		  ret += (good != null ? good.name : product) + ", ";
 		}
 		ret = ret.Substring(0, ret.Length-2);
 		return ret;

@@ -72,7 +72,7 @@ public class ServerSimulation : Singleton<ServerSimulation> {
     IEnumerator login_routine() {
         WWWForm post = new WWWForm();
         post.AddField("id", userid);
-        WWW w = new WWW("http://webservices.torsatix.com/user/auth/", post);
+        WWW w = new WWW("https://webservices.torsatix.com/user/auth/", post);
         yield return w;
         if (w.isDone && string.IsNullOrEmpty(w.error)) {
             // o.k, acces xml !
@@ -231,7 +231,7 @@ public class ServerSimulation : Singleton<ServerSimulation> {
             data.AddBinaryData("replay", replay);
         }
         Debug.Log(string.Format("level={0} score={1}", level_name, score));
-        WWW www = new WWW("http://webservices.torsatix.com/score/add/", data);
+        WWW www = new WWW("https://webservices.torsatix.com/score/add/", data);
         yield return www;
         if (string.IsNullOrEmpty(www.error)) {
             // o.k, acces xml !
@@ -280,7 +280,7 @@ public class ServerSimulation : Singleton<ServerSimulation> {
         WWWForm post = new WWWForm();
         post.AddField("sess", cbs_session);
         post.AddField("friends", friends_str);
-        WWW find = new WWW("http://webservices.torsatix.com/challenge/findByFriends/", post);
+        WWW find = new WWW("https://webservices.torsatix.com/challenge/findByFriends/", post);
         yield return find;
         if (!find.isDone) {
             Debug.LogError("challenge list interrupted.");
@@ -308,6 +308,9 @@ public class ServerSimulation : Singleton<ServerSimulation> {
             XmlNode errnode = doc.SelectSingleNode("/response/error");
             if (errnode != null) {
                 Debug.LogError(errnode.InnerText);
+                if (ev_random_proposal != null) {
+                    ev_random_proposal(0, 0, "no friend", -1, 0, "no one", -1, 0);
+                }
                 yield break;
             }
             
@@ -385,7 +388,7 @@ public class ServerSimulation : Singleton<ServerSimulation> {
     public IEnumerator load_replay(string level, int user, LoadedData ld) {
         WWWForm post = new WWWForm();
         post.AddField("sess", cbs_session);
-        string req = string.Format("http://webservices.torsatix.com/replay/get/{0}/{1}/", level, user.ToString());
+        string req = string.Format("https://webservices.torsatix.com/replay/get/{0}/{1}/", level, user.ToString());
         WWW getreplay = new WWW(req, post);
         yield return getreplay;
         if (string.IsNullOrEmpty(getreplay.error)) {

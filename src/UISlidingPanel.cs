@@ -82,7 +82,7 @@ public class UISlidingPanel : UIArea
     {
         base.update();
 
-        if (!Visible) return;
+        if (!Visible || !m_parent) return;
 
         Vector2 decal = m_UseCenterAlgo ? magnet_decal_by_center() : magnet_decal_by_cell();
         Vector2 end = m_localCoord;
@@ -240,7 +240,7 @@ public class UISlidingPanel : UIArea
                 return new Vector2(dx, dy);
             }
         }
-        return m_localCoord;
+        return -m_localCoord;
     }
 
     private Vector2 magnet_decal_by_cell()
@@ -280,7 +280,7 @@ public class UISlidingPanel : UIArea
         if (b_floatin_rect || (container_rect.width == 0 && container_rect.height == 0) ||
             my_rect.width == 0 || my_rect.height == 0)
         {
-            return m_localCoord;
+            return -m_localCoord;
         }
         
         // si l'intersection entre les deux rect existe, on la selection pour le release.

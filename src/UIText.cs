@@ -68,7 +68,8 @@ public class UIText : UIBaseItem
     {
         if (DirtyContent)
         {
-            mem_size = m_font.CalculateSize(m_text, m_textHeight);
+            if (m_font != null)
+                mem_size = m_font.CalculateSize(m_text, m_textHeight);
             mem_text = m_text;
             mem_height = m_textHeight;
 			mem_OverrideColor = m_OverrideColor;

@@ -107,5 +107,7 @@ public class AccountTests
 		Assert.Equal(43, b.m_user_id);
 		Assert.Equal(0u, b.m_coins);
 		Assert.Equal(0u, AccountManager.Load(43).m_coins);
+		// the unreadable file is kept aside
+		Assert.Equal(File.ReadAllBytes(Path.Combine(dir, "42.db")), File.ReadAllBytes(Path.Combine(dir, "43.db.bak")));
 	}
 }

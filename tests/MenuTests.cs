@@ -69,6 +69,12 @@ public class MenuTests
 		Assert.EndsWith("page: Game Mode Menu", Click("play"));
 		Click("back from game mode");
 		Assert.EndsWith("page: Shop Choice Menu", Click("shop"));
+
+		// an account muted at the start plays again once unmuted
+		Boot(a => a.m_mute = true);
+		Assert.Equal(0, AudioListener.volume);
+		Click("musiqueOFF");
+		Assert.True(!AudioListener.pause && AudioListener.volume == 1);
 	}
 
 	[Fact]

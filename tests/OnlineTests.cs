@@ -111,6 +111,11 @@ public class OnlineTests
 				Program.Run("wait 0.5");
 			}));
 			Assert.Contains("replay download failed : 404", Log(() => Assert.Null(Download("001_002", -4))));
+			// its challenges are refused too: no one is proposed
+			Run("click play");
+			Run("click click mode 2");
+			Run("wait 1");
+			Assert.Equal("NO ONE", Text("GlobalRankingNom"));
 		}
 		finally { server.Stop(); }
 	}

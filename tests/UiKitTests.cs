@@ -90,6 +90,13 @@ public class UiKitTests
 		label.m_hotspot = GUIHorizontalAnchor.Center;
 		EngineHost.Frame();
 		Assert.Equal(376, label.ComputedRect.x);
+		// no font: placed at its last size, and placed again when moved
+		label.m_font = null;
+		label.m_text = "abcd";
+		label.m_localCoord.y = 250;
+		EngineHost.Frame();
+		Assert.Equal(new Rect(376, 350, 48, 32), label.ComputedRect);
+		label.m_font = Build.Font;
 
 		UI.GoPage("b", btn);
 		EngineHost.Frame();

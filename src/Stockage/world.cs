@@ -265,11 +265,11 @@ namespace Stockage
         /// </summary>
         public static Account Load (int userid)
         {
+            // The file path is also passed as the key to Crypto, so a file renamed or moved to
+            // another id cannot be decrypted.
+            var n = UnityEngine.Application.persistentDataPath + '/' + userid.ToString() + ".db";
             try
             {
-                // The file path is also passed as the key to Crypto, so a file renamed or moved to
-                // another id cannot be decrypted.
-                var n = UnityEngine.Application.persistentDataPath + '/' + userid.ToString() + ".db";
                 var data = Crypto.Decrypt(File.ReadAllBytes(n), n);
                 var a = (Account)BinaryStorage.FromBytes(data);
                 return a;
@@ -277,6 +277,9 @@ namespace Stockage
             catch
             {
                 Debug.Log("nouveau compte");
+                // an unreadable save is kept aside before the new account is saved over it
+                if (File.Exists(n))
+                    File.Copy(n, n + ".bak", true);
                 var a = Create();
                 a.m_user_id = userid;
                 Save(a);

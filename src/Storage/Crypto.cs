@@ -175,8 +175,15 @@ namespace Storage
 				cs.Write(buffer, 0, bytesRead);
 			}
 			while(bytesRead != 0);
-			cs.Close();
-			fsIn.Close();
+			try
+			{
+				cs.Close();
+			}
+			finally
+			{
+				fsIn.Close();
+				fsDecrypted.Close();
+			}
 		}
 	}
 }
