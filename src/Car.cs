@@ -339,7 +339,8 @@ public class Car : FSM<Car>
             }
         }
         UpdateFSM();
-        HudUpdate();
+        if (!m_isGhost)
+            HudUpdate();
         update_collider();
     }
 

@@ -159,7 +159,7 @@ public class CollisionManager : Singleton<CollisionManager> {
                 col.spline = spl;
                 col.distanceOnSpline = spl.CursorToDistance(cursor);
                 var isectp = spl.GetPointOnSegment (cursor);
-                col.distanceOnSegment = segment.GetPointPositionOnSegment (Misc.ToVector3 (isectp));
+                col.distanceOnSegment = segment.GetPointPositionOnSegment (Misc.ToVector2 (isectp));
                 var tangent = spl.GetTangent(cursor);
                 var normal = Vector3.Cross(Vector3.right, tangent);
                 var startp = Misc.ToVector3(segment.startPoint);

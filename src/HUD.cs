@@ -94,14 +94,14 @@ public class HUD : MonoBehaviour
 	{
 		// surveillance : elle ne coute que si compteur depasement non nul
 		if ( Time.time - fps_time >= 1 ) {
-			// Frames drawn during the last window, minus one; e.g. 601 to 661 gives 59.
-			int td = Time.frameCount - fps_frame-1;
+			// Frames drawn during the last window; e.g. 601 to 661 gives 60.
+			int td = Time.frameCount - fps_frame;
 			fps_time = Time.time;
 			fps_frame = Time.frameCount;
 
 			// Scales the frame count by the vSync divider, e.g. 25 frames at vSyncCount 2 gives
-			// 50, which is below 60 and counts as slow.
-			if ( td * QualitySettings.vSyncCount < 60 ) {
+			// 50, which is below 60 and counts as slow; no vSync (0) counts as a divider of 1.
+			if ( td * Mathf.Max( 1, QualitySettings.vSyncCount ) < 60 ) {
 				// cloison : 60 frames en dessous de 60fps
 				if ( ++fps_depassement > 60 ) {
 

@@ -54,12 +54,12 @@ public class Main : Singleton<Main>
 		m_cameraplayer = GameObject.Find("Main Camera").GetComponent<CameraPlayer>();
 		m_cameraplayer.m_active = true;
 
-		List<string> splinenames = new List<string>();
+		Dictionary<string, Spline_SplinePointController> splinenames = new Dictionary<string, Spline_SplinePointController>();
 		foreach (Spline_SplinePointController s in GameObject.FindSceneObjectsOfType(typeof(Spline_SplinePointController)))
 		{
 			try
 			{
-				splinenames.Add(s.name);
+				splinenames.Add(s.name, s);
 			}
 			catch
 			{
@@ -130,7 +130,7 @@ public class Main : Singleton<Main>
 		SkinnedMeshRenderer glove = myGhost_obj.GetComponentInChildren<SkinnedMeshRenderer>();
 		
 		set_spawn_pos(m_ghost);
-		glove.material.mainTexture = m_player.m_textures[skin];
+		glove.material.mainTexture = m_ghost.m_textures[skin];
 	}
 
 	public void GameOver()

@@ -71,10 +71,10 @@ public static class Misc
 		Vector3 diff = ( end.position - start.position );
 		Vector3 middle = start.position + 0.6f * diff;
 		
-		Gizmos.color = Color.white;
+		Gizmos.color = color;
 		Gizmos.DrawLine(start.position, middle);
 		
-		Gizmos.color = new Color(0.6f, 0.6f, 0.6f);
+		Gizmos.color = new Color(0.6f * color.r, 0.6f * color.g, 0.6f * color.b);
 		Gizmos.DrawLine(middle, end.position);
 		
 		Gizmos.color = Color.white;

@@ -9,7 +9,7 @@ public class ObstacleFlipper : CrossableSplineElement
 	public override void NotifyCrossedByCar(Car car)
 	{
 		// Off-spline, the car bounces against the renderer box. Along each axis the offset is
-		// pulled towards the box surface and clamped to zero.
+		// taken from the box surface, zero inside the box on that axis.
 		if(car.m_currentSpline == null)
 		{
 			Bounds myLocalBounds = m_renderer.bounds;
@@ -20,27 +20,27 @@ public class ObstacleFlipper : CrossableSplineElement
 			// first make sure that k>0 and t>0
 			if (ref_2_car.x >= 0)
 			{
-				ref_2_car.x = Mathf.Min(0, ref_2_car.x-myLocalBounds.extents.x);
+				ref_2_car.x = Mathf.Max(0, ref_2_car.x-myLocalBounds.extents.x);
 			}
 			else
 			{
-				ref_2_car.x = Mathf.Max(0, ref_2_car.x + myLocalBounds.extents.x);
+				ref_2_car.x = Mathf.Min(0, ref_2_car.x + myLocalBounds.extents.x);
 			}
 			if (ref_2_car.y >= 0)
 			{
-				ref_2_car.y = Mathf.Min(0, ref_2_car.y - myLocalBounds.extents.y);
+				ref_2_car.y = Mathf.Max(0, ref_2_car.y - myLocalBounds.extents.y);
 			}
 			else
 			{
-				ref_2_car.y = Mathf.Max(0, ref_2_car.y + myLocalBounds.extents.y);
+				ref_2_car.y = Mathf.Min(0, ref_2_car.y + myLocalBounds.extents.y);
 			}
 			if (ref_2_car.z >= 0)
 			{
-				ref_2_car.z = Mathf.Min(0, ref_2_car.z - myLocalBounds.extents.z);
+				ref_2_car.z = Mathf.Max(0, ref_2_car.z - myLocalBounds.extents.z);
 			}
 			else
 			{
-				ref_2_car.z = Mathf.Max(0, ref_2_car.z + myLocalBounds.extents.z);
+				ref_2_car.z = Mathf.Min(0, ref_2_car.z + myLocalBounds.extents.z);
 			}
 
 			float horizontal_distance = Mathf.Sqrt(ref_2_car.x*ref_2_car.x + ref_2_car.z*ref_2_car.z);

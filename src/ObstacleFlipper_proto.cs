@@ -89,8 +89,7 @@ public class ObstacleFlipper_proto : CrossableSplineElement
 			transform.rotation = transform.rotation * Quaternion.Euler (0, 0, 180);
 		}
 		Gizmos.matrix = transform.localToWorldMatrix;
-		// DrawWireCube takes a full size, so passing extents draws the box at half its collision
-		// size.
-		Gizmos.DrawWireCube(m_collision.center, m_collision.extents);
+		// DrawWireCube takes a full size.
+		Gizmos.DrawWireCube(m_collision.center, m_collision.size);
 	}
 }

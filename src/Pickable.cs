@@ -53,8 +53,9 @@ public class Pickable : MonoBehaviour
 
     void Update()
     {
-		// Steps once per fixed game tick so timing matches the simulation, not the frame rate.
-		for (int i=0; i<TimeGame.m_iterations; i++)
+		// Steps once per fixed game tick so timing matches the simulation, not the frame rate; a
+		// pickup taken for good stops there.
+		for (int i=0; i<TimeGame.m_iterations && gameObject.active; i++)
 		{
 			float delta = TimeGame.m_dt;
 

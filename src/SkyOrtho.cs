@@ -110,6 +110,7 @@ public class SkyOrtho : MonoBehaviour
         }
         if (m_back_object == null) {
             Debug.LogError("pas de fond de ciel");
+            return;
         }
         if (m_LayerObjects == null) {
             Debug.LogError("m_LayerObjects est null");
@@ -148,7 +149,7 @@ public class SkyOrtho : MonoBehaviour
 
     public void create_cloud_mesh(CloudLayerId layer) {
         // destroy clouds
-        string name = m_EditionLayerId.ToString();
+        string name = layer.ToString();
         GameObject c = GameObject.Find(name);
         if (c) {
             GameObject.DestroyImmediate(c);

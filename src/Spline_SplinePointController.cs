@@ -227,7 +227,7 @@ public class Spline_SplinePointController : MonoBehaviour {
 			Vector3 prev_vec = (tmp_lst_points[i].position - tmp_lst_points[i-1].position).normalized;
 			Vector3 next_vec = (tmp_lst_points[i+1].position - tmp_lst_points[i].position).normalized;
 			float angle_dot = Vector3.Dot (prev_vec, next_vec);
-			float angle_angle = Mathf.Acos(angle_dot);
+			float angle_angle = Mathf.Acos(Mathf.Clamp(angle_dot, -1.0f, 1.0f));
 			tmp_lst_points[i].angle = angle_angle;
 		}
 		tmp_lst_points[0].angle = 0;

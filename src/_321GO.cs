@@ -82,6 +82,9 @@ public class _321GO : MonoBehaviour {
 			UI.Item ("bonus time race hud").enabled = false;
 			UI.Item ("boost coins hud").enabled = false;
 			UI.Item ("CadreDebutPartie").enabled = false;
+			UI.Item ("z time bonus").enabled = false;
+			UI.Item ("z invincible").enabled = false;
+			UI.Item ("z boost coins").enabled = false;
 			// The bonuses are presented only on the first countdown of this component's life.
 			f_present_specials = false;
 			AdMobAndroidAdapter.Visible = false;

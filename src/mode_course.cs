@@ -92,9 +92,8 @@ public class mode_course : mode_interface
                 while(skin == Singleton<Game>.Instance.m_account.m_perso_settings[Singleton<Game>.Instance.m_account.m_selected_perso].m_current_skin)
                 {
                     int nb_skins = 3;
-                    // Range with ints excludes the upper bound, so this picks 0 or 1 only. If the
-                    // player's skin is 0 the loop retries until it gets 1.
-                    skin = UnityEngine.Random.Range(0, nb_skins-1);
+                    // Range with ints excludes the upper bound, so this picks 0, 1 or 2.
+                    skin = UnityEngine.Random.Range(0, nb_skins);
                 }
             }
             

@@ -26,6 +26,7 @@ public class ReplayTracking {
     public void rewind() {
         ushort ticks = (ushort)(TimeGame.m_time * 100f);
         m_replay_id = 0;
+        m_isStopping = false;
         while (true) {
             if (m_replay_id + 1 >= m_replay.events.Count) {
                 break;

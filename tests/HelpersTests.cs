@@ -187,5 +187,10 @@ public class HelpersTests
 		EngineHost.Frame();
 		pb.set(new Vector2(30, 0));
 		Assert.Equal(10, pb.output.x, 3);
+		// a frame longer than tau reaches the input, no further
+		for (int i = 0; i < 9; i++)
+			EngineHost.Frame();
+		pb.set(new Vector2(30, 0));
+		Assert.Equal(30, pb.output.x, 3);
 	}
 }

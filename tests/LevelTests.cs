@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Stockage;
 using UnityEngine;
 using Xunit;
@@ -80,6 +81,14 @@ public class LevelTests
 		// three stars of three: the next level and the next universe open
 		Assert.Equal(3, Acc.m_univers[0].m_levels[0].m_stars);
 		Assert.True(Acc.m_univers[0].m_levels[1].m_unlocked && Acc.m_univers[1].m_unlocked);
+
+		// an artefact under the car in a frame of three game ticks is taken once
+		GameObject art = EngineHost.SceneObjects().First(go => go.name == "artefact 1");
+		art.SetActiveRecursively(true);
+		art.transform.position = Player.m_collider_globalcenter;
+		TimeGame.m_iterations = 3;
+		EngineHost.Frame();
+		Assert.Equal(6, Player.m_artefacts);
 		Assert.Equal("scene: Menus en | page: Home Menu", Run("click quitWin"));
 	}
 
@@ -94,7 +103,10 @@ public class LevelTests
 		Run("wait 1");
 		Assert.Equal(CarStatesNames.OnSpline, State(Player));
 		// on the loop the car never falls: the time runs out
+		QualitySettings.vSyncCount = 1;
 		Assert.EndsWith("page: GameOver Menu", Run("wait 40"));
+		Run("wait 30");
+		Assert.Equal(1, QualitySettings.vSyncCount);   // a steady 60 frames a second is not slow
 		Assert.Equal("00:00.00", Text("temps"));
 		Assert.True(Player.m_artefacts < 4);
 
@@ -136,6 +148,14 @@ public class LevelTests
 		Assert.True(Player.m_speed.z < 0);
 		Run("wait 0.5");
 		Assert.Equal(4, Player.m_artefacts);
+
+		// off the rails, falling onto the flipper from above: it bounces the car up
+		ObstacleFlipper flipper = (ObstacleFlipper)Object.FindObjectOfType(typeof(ObstacleFlipper));
+		Player.m_currentSpline = null;
+		Player.m_collider_globalcenter = flipper.GetComponentInChildren<Renderer>().bounds.center + 10 * flipper.transform.up;
+		Player.m_speed = -50 * flipper.transform.up;
+		flipper.NotifyCrossedByCar(Player);
+		Assert.True(Vector3.Dot(Player.m_speed, flipper.transform.up) > 0);
 	}
 
 	[Fact]
@@ -157,11 +177,17 @@ public class LevelTests
 		Assert.True(File.Exists(file));
 		Assert.Equal(ReplayAction.end_of_replay, Replay.load(file).events.FindLast(e => true).action);
 
-		// the next try races the saved run
+		// the next try, with another character, races the saved run in its own skin
+		Acc.unlock_perso(1);
+		Acc.m_selected_perso = 1;
 		Assert.Equal("scene: 001_002_r | page: hud", Run("click restartWin"));
 		Car ghost = Main.Instance.m_ghost;
 		Assert.True(ghost.m_isGhost && ghost.m_replay_tracking.m_replay != null);
-		Run("wait 11.5");
+		Assert.Equal("Clown skin 0", ghost.GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture.name);
+		// slowed down this time: the HUD shows the player's speed, not the ghost's
+		Run("wait 6");
+		Assert.Equal(((int)Player.m_speed.magnitude).ToString(), Text("speed"));
+		Run("wait 5.5");
 		Assert.Equal(SplineSide.Above, ghost.m_currentSplineSide);
 		Assert.Equal(CarStatesNames.Finished, State(ghost));
 		Assert.Equal(CarStatesNames.Finished, State(Player));
@@ -217,6 +243,7 @@ public class LevelTests
 		Assert.False(Shown("invincible") || Shown("boost coins hud") || Shown("bonus time gift hud"));
 		Run("wait 4");
 		Assert.False(Shown("bulle basse") || Shown("CadreDebutPartie"));
+		Assert.False(UI.Item("z invincible").enabled || UI.Item("z boost coins").enabled || UI.Item("z time bonus").enabled);
 	}
 
 	[Fact]

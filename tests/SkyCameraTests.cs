@@ -111,6 +111,11 @@ public class SkyCameraTests
 		EngineHost.Frame();
 		Assert.Equal(new Vector3(0, -1, -2), root.m_box.min);
 		Assert.Equal(new Vector3(0, 2.625f, 6.5f), root.m_box.max);
+
+		// building another layer leaves the edited one, and rebuilding it replaces it
+		sky.create_cloud_meshes(CloudLayerId.One);
+		sky.create_cloud_meshes(CloudLayerId.One);
+		Assert.Equal(new[] { 1, 1 }, new[] { Count("Zero"), Count("One") });
 	}
 
 	[Fact]

@@ -98,6 +98,9 @@ public class SplineTests
 		Assert.Equal(4f, back.z, 3);
 		Quaternion q = line.GetOrientation(near.x);
 		Assert.Equal(1f, Vector3.Dot(q * Vector3.forward, Vector3.forward), 3);
+		// points in a straight line: an angle at every point, even where rounding puts the cosine above 1
+		Spline_SplinePointController straight = Spline("straight", root, P(0, 0), P(0.7f, 1.3f), P(7.7f, 14.3f));
+		Assert.DoesNotContain(straight.m_spline_points, p => float.IsNaN(p.angle));
 	}
 
 	[Fact]
@@ -213,6 +216,10 @@ public class SplineTests
 		Assert.Equal(SplineSide.Above, cols[0].splineSide);
 		Assert.Equal(15f, cols[1].distanceOnSegment, 3);
 		Assert.Equal(10f, cols[1].distanceOnSpline, 3);
+		// along the rails' direction too: the loop is crossed twice, at its distances along the cast
+		cols = cm.SegmentCast(new Segment(P(35, -5), P(35, 15)));
+		Assert.Equal(2, cols.Count);
+		Assert.True(cols.TrueForAll(c => Mathf.Abs(c.distanceOnSegment - 5 - c.spline.GetPointOnSegment(c.spline.DistanceToCursor(c.distanceOnSpline)).z) < 0.01f));
 		// a loop is crossed twice by one line; the fast cast keeps one hit
 		Assert.Equal(2, loop.GetCursorsOfIntersectionsWithSegment(new Segment(P(50, 6), P(20, 6))).Count);
 		SplineCollision col = new SplineCollision();

@@ -140,5 +140,17 @@ public class StorageTests
 		r.add(ReplayAction.end_of_replay, null, 0, 0, Vector3.zero);
 		r.add(ReplayAction.jump, null, 0, 0, Vector3.zero);
 		Assert.Equal(ReplayAction.end_of_replay, r.events[r.events.Count - 1].action);
+
+		// a ghost at the end of its run plays again from an earlier time once rewound
+		ReplayTracking ghost = new ReplayTracking();
+		ghost.m_replay = r;
+		TimeGame.m_time = 3f;
+		ghost.update();
+		Assert.True(ghost.m_isStopping);
+		TimeGame.m_time = 1.25f;
+		ghost.rewind();
+		TimeGame.m_time = 1.6f;
+		ghost.update();
+		Assert.True(ghost.m_isJumping);
 	}
 }

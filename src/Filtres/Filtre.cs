@@ -38,7 +38,7 @@ namespace Filtres
             float dt = t - time;
             time = t;
             if (dt <= 0) return;
-            s = s + (e - s) * (dt / tau);
+            s = s + (e - s) * Mathf.Min(1, dt / tau);
         }
     }
 
