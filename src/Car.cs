@@ -228,7 +228,7 @@ public class Car : FSM<Car>
     void Start()
     {
         m_fx = gameObject.GetComponentInChildren<CarFx>();
-        try { m_gamemode = Singleton<Main>.Instance.GetComponent<mode_interface>(); }
+        try { m_gamemode = Main.Instance.GetComponent<mode_interface>(); }
         catch { }
         int i = 0;
         m_subAnimation = GetComponentInChildren<Animation>();
@@ -293,8 +293,8 @@ public class Car : FSM<Car>
         // Respawn speed defaults to 1.5 times the maximum, e.g. 300 with m_speedMax 200, unless a
         // positive revival speed is configured.
         float speed = 1.5f * m_speedMax;
-        if (Singleton<Main>.Instance.m_RevivalSpeed > 0)
-            speed = Singleton<Main>.Instance.m_RevivalSpeed;
+        if (Main.Instance.m_RevivalSpeed > 0)
+            speed = Main.Instance.m_RevivalSpeed;
         transform.rotation = m_lastGoodRot;
         // Lifted 3 units so the respawned car is not placed exactly on the rail point.
         transform.position = m_lastGoodPos + 3 * Vector3.up;
@@ -402,7 +402,7 @@ public class Car : FSM<Car>
         // Format shows thousands separators, and shows 0 for zero or negative counts.
         guiscore.m_text = string.Format("{0:#,#;0;0}", m_coins);
         guiartefacts.m_text = string.Format("{0}", m_artefacts);
-        mode_interface gm = Singleton<Main>.Instance.GetComponent<mode_interface>();
+        mode_interface gm = Main.Instance.GetComponent<mode_interface>();
         if (gm is mode_challenge)
         {
             mode_challenge mode = gm as mode_challenge;
@@ -453,7 +453,7 @@ internal class CarStateInAir : FSM_State<Car>
         // Falling below height 0 ends the game before any movement this step.
         if (m_fsm.transform.position.y < 0)
         {
-            Singleton<Main>.Instance.GameOver();
+            Main.Instance.GameOver();
             return;
         }
 
@@ -463,7 +463,7 @@ internal class CarStateInAir : FSM_State<Car>
         m_fsm.RecordAction(ReplayAction.air_point);
 
         // Decrease/Increase speed from gravity
-        Vector3 gravityUnit = Singleton<CollisionManager>.Instance.ComputeGravity(m_fsm.transform.position);
+        Vector3 gravityUnit = CollisionManager.Instance.ComputeGravity(m_fsm.transform.position);
         m_fsm.m_speed += m_fsm.m_gravityWhenFlying * dt * gravityUnit;
 
         // Move
@@ -478,7 +478,7 @@ internal class CarStateInAir : FSM_State<Car>
         // end with no neighbouring rail. The margin is twice the distance travelled this step,
         // capped at 5; e.g. speed 100 with dt 0.02 gives 4.
         float delta = Mathf.Min(m_fsm.m_speed.magnitude * 2f * dt, 5f);
-        if (!Singleton<CollisionManager>.Instance.SegmentCastFast(movement, ref splineCol) || (splineCol.distanceOnSpline <= delta && splineCol.spline.PreviousSpline == null || splineCol.distanceOnSpline >= splineCol.spline.Length - delta && splineCol.spline.NextSpline == null))
+        if (!CollisionManager.Instance.SegmentCastFast(movement, ref splineCol) || (splineCol.distanceOnSpline <= delta && splineCol.spline.PreviousSpline == null || splineCol.distanceOnSpline >= splineCol.spline.Length - delta && splineCol.spline.NextSpline == null))
         {
             float p1 = Vector3.Dot(m_fsm.m_speed, gravityUnit);
             // Removes two thirds of the vertical speed component for orientation only, so the nose
@@ -649,7 +649,7 @@ internal class CarStateOnSpline : FSM_State<Car>
                                 break;
                             case AmmoType.RocketJump: jumping = true; break;
                             case AmmoType.TimeBonus:
-                                Timer t = Singleton<Main>.Instance.GetComponent<Timer>();
+                                Timer t = Main.Instance.GetComponent<Timer>();
                                 if (t.IsCountDown) t.CurrentTime += Globals.m_timebonus_value;
                                 else t.CurrentTime -= Globals.m_timebonus_value;
                                 break;

@@ -32,7 +32,7 @@ public abstract class CrossableSplineElement : SplineElement
 	{
 		if(m_renderer)
 		{
-			Car player = Singleton<Main>.Instance.m_player; // cache
+			Car player = Main.Instance.m_player; // cache
 			if(player)
 			{
 				if (player.collidesWith(m_renderer.bounds))
@@ -48,7 +48,7 @@ public abstract class CrossableSplineElement : SplineElement
 					f_already_collides_with_player = false;
 				}
 			}
-			player = Singleton<Main>.Instance.m_ghost;
+			player = Main.Instance.m_ghost;
 			if(player)
 			{
 				if (player.collidesWith(m_renderer.bounds))

@@ -38,7 +38,7 @@ public class Main : Singleton<Main>
 		base.Awake();
 		TimeGame.reset();
 
-		CollisionManager colManager = Singleton<CollisionManager>.Instance;
+		CollisionManager colManager = CollisionManager.Instance;
 		colManager.Init();
 
 		mode_interface mode = gameObject.GetComponent<mode_interface>();

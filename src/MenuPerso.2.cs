@@ -26,7 +26,7 @@ public class MenuPerso : MonoBehaviour
 		}
 		if(f_rebuild_pane)
 		{
-			current_perso = Singleton<Game>.Instance.m_account.m_selected_perso;
+			current_perso = Game.Instance.m_account.m_selected_perso;
 			build_perso_pane();
 			f_rebuild_pane=false;
 		}
@@ -44,17 +44,17 @@ public class MenuPerso : MonoBehaviour
 			{
 			case "click gauche perso":
 				{
-					Stockage.PersoState perso = Singleton<Game>.Instance.m_account.m_perso_settings[current_perso];
+					Stockage.PersoState perso = Game.Instance.m_account.m_perso_settings[current_perso];
 					perso.m_current_skin = previous_skin(current_perso, perso.m_current_skin);
-					Singleton<Game>.Instance.m_account_dirty=true;
+					Game.Instance.m_account_dirty=true;
 					f_update = true;
 				}
 				break;
 			case "click droite perso":
 				{
-					Stockage.PersoState perso = Singleton<Game>.Instance.m_account.m_perso_settings[current_perso];
+					Stockage.PersoState perso = Game.Instance.m_account.m_perso_settings[current_perso];
 					perso.m_current_skin = next_skin(current_perso, perso.m_current_skin);
-					Singleton<Game>.Instance.m_account_dirty=true;
+					Game.Instance.m_account_dirty=true;
 					f_update = true;
 				}
 				break;
@@ -65,8 +65,8 @@ public class MenuPerso : MonoBehaviour
 					// The tile's parent is named "perso N" with N starting at 1, so "perso 3"
 					// gives index 2; any other parent name makes int.Parse throw.
 					current_perso = int.Parse(new_number.Replace("perso ", string.Empty))-1;
-					Singleton<Game>.Instance.m_account.m_selected_perso = current_perso;
-					Singleton<Game>.Instance.m_account_dirty = true;
+					Game.Instance.m_account.m_selected_perso = current_perso;
+					Game.Instance.m_account_dirty = true;
 					f_update = true;
 				}
 				break;
@@ -78,7 +78,7 @@ public class MenuPerso : MonoBehaviour
 			{
 				GameObject persoItem = item.transform.parent.gameObject;
 				OnePersoUI uiinfo = m_perso_infos[current_perso];
-				int current_skin = Singleton<Game>.Instance.m_account.m_perso_settings[current_perso].m_current_skin;
+				int current_skin = Game.Instance.m_account.m_perso_settings[current_perso].m_current_skin;
 
 				UI.SubItem<UIImage>(persoItem, "select perso").enabled = true;
 				UI.SubItem<UIImage>(persoItem, "Icone perso").Image = uiinfo.skins[current_skin];
@@ -96,7 +96,7 @@ public class MenuPerso : MonoBehaviour
 	{
 		if(idperso >= 0 && idperso < m_perso_infos.Length)
 		{
-			int current_skin = Singleton<Game>.Instance.m_account.m_perso_settings[idperso].m_current_skin;
+			int current_skin = Game.Instance.m_account.m_perso_settings[idperso].m_current_skin;
 			
 			UIArea uiarea = UI.SubItem<UIArea>(m_SlidingPanel, "perso " + (idperso+1).ToString());
 			GameObject persoItem = uiarea.gameObject;
@@ -127,7 +127,7 @@ public class MenuPerso : MonoBehaviour
 	/// </summary>
 	int previous_skin(int idperso, int idskin)
 	{
-		Stockage.PersoState perso = Singleton<Game>.Instance.m_account.m_perso_settings[idperso];
+		Stockage.PersoState perso = Game.Instance.m_account.m_perso_settings[idperso];
 		for(int i=idskin-1; i>=0 && i<3; --i)
 		{
 			if(perso.m_unlocked[i]) return i;
@@ -136,7 +136,7 @@ public class MenuPerso : MonoBehaviour
 	}
 	int next_skin(int idperso, int idskin)
 	{
-		Stockage.PersoState perso = Singleton<Game>.Instance.m_account.m_perso_settings[idperso];
+		Stockage.PersoState perso = Game.Instance.m_account.m_perso_settings[idperso];
 		for(int i=idskin+1; i>=0 && i<3; ++i)
 		{
 			if(perso.m_unlocked[i]) return i;
@@ -157,7 +157,7 @@ public class MenuPerso : MonoBehaviour
 		float y = 0;
 		float h = 0;
 		
-		Stockage.Account acc = Singleton<Game>.Instance.m_account;
+		Stockage.Account acc = Game.Instance.m_account;
 		
 		foreach(int cindex in acc.m_perso_unlocking_order)
 		{

@@ -79,7 +79,7 @@ public class MenuRace : MonoBehaviour {
 			UI.Item<UIText>("GlobalRankingNom").m_text = m_random.global_user.ToUpper();
 			UI.Item<UIText>("GlobalRankingScore").m_text = totime(m_random.global_score);
 
-			UI.Item<UIText>("TitreUniversRace").m_text = Singleton<Game>.Instance.get_univers_name(m_random.univers).ToUpper();
+			UI.Item<UIText>("TitreUniversRace").m_text = Game.Instance.get_univers_name(m_random.univers).ToUpper();
 			// Levels are stored from zero and shown from one.
 			UI.Item<UIText>("TitreLevelRace").m_text = string.Format("LEVEL {0}", 1+m_random.level);
 			UI.Item<UIImage>("PlaneteGhost").Image = m_planeteTextures[m_random.univers];
@@ -174,7 +174,7 @@ public class MenuRace : MonoBehaviour {
 	/// </summary>
 	void on_enable()
 	{
-		if(Singleton<Game>.InstanceIfExists == null) return;
+		if(Game.InstanceIfExists == null) return;
 		
 		ServerSimulation.Instance.ev_random_proposal += HandleServerSimulationInstanceev_random_proposal;
 		
@@ -223,14 +223,14 @@ public class MenuRace : MonoBehaviour {
 				random_download();
                 return;
 			case "FriendAreaGhost":
-				Singleton<Game>.Instance.m_other_is_friend = true;
+				Game.Instance.m_other_is_friend = true;
 				// These handlers read m_random, so they depend on the ghost areas staying disabled
 				// while m_random is null.
-				Singleton<Game>.Instance.m_other_nickname = m_random.friend_user;
+				Game.Instance.m_other_nickname = m_random.friend_user;
 				StartCoroutine(GoChallenge(m_random.univers, m_random.level, m_random.friend_user_id));
 				return;
 			case "GlobalAreaGhost":
-				Singleton<Game>.Instance.m_other_is_friend = false;
+				Game.Instance.m_other_is_friend = false;
 				StartCoroutine(GoChallenge(m_random.univers, m_random.level, m_random.global_user_id));
 				return;
 			}
@@ -240,8 +240,8 @@ public class MenuRace : MonoBehaviour {
 
 	IEnumerator GoChallenge(int univers, int level, int other_id)
 	{
-		Singleton<Game>.Instance.m_id_univers = univers;
-		Singleton<Game>.Instance.m_id_level = level;
+		Game.Instance.m_id_univers = univers;
+		Game.Instance.m_id_level = level;
 			
 		LoadedData data = new LoadedData();
 		// The replay name is the universe and level, counted from one and padded to three digits;
@@ -252,13 +252,13 @@ public class MenuRace : MonoBehaviour {
 
 		if(data.bytes != null)
 		{
-			Singleton<Game>.Instance.m_other_userid = other_id;
-			Singleton<Game>.Instance.m_other_replay = Replay.load_from_bytes(Singleton<Game>.Instance.get_user_replay_name(other_id), data.bytes);
+			Game.Instance.m_other_userid = other_id;
+			Game.Instance.m_other_replay = Replay.load_from_bytes(Game.Instance.get_user_replay_name(other_id), data.bytes);
 			// The level is loaded only if the downloaded bytes decode into a replay.
-			if(Singleton<Game>.Instance.m_other_replay != null)
+			if(Game.Instance.m_other_replay != null)
 			{
-				string level_name = Singleton<Game>.Instance.m_world.universes[Singleton<Game>.Instance.m_id_univers].levels[Singleton<Game>.Instance.m_id_level].name;
-				Singleton<Game>.Instance.load_level(level_name);
+				string level_name = Game.Instance.m_world.universes[Game.Instance.m_id_univers].levels[Game.Instance.m_id_level].name;
+				Game.Instance.load_level(level_name);
 			}
 			else
 			{

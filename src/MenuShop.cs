@@ -75,7 +75,7 @@ public class MenuShop : MonoBehaviour
 			case "conso":
 				{
 					int conso = int.Parse(tokens[2]);
-					Singleton<Game>.Instance.m_account.set_counter(tokens[1], conso + Singleton<Game>.Instance.m_account.get_counter(tokens[1]));
+					Game.Instance.m_account.set_counter(tokens[1], conso + Game.Instance.m_account.get_counter(tokens[1]));
 					break;
 				}
 				
@@ -83,8 +83,8 @@ public class MenuShop : MonoBehaviour
 				{
 					// déverouiller un personnage
 					perso_id = get_perso_id(tokens[1]);
-					Singleton<Game>.Instance.m_account.unlock_perso(perso_id);
-					Singleton<Game>.Instance.m_account.m_perso_settings[perso_id].m_unlocked[0] = true;
+					Game.Instance.m_account.unlock_perso(perso_id);
+					Game.Instance.m_account.m_perso_settings[perso_id].m_unlocked[0] = true;
 					break;
 				}
 			
@@ -93,21 +93,21 @@ public class MenuShop : MonoBehaviour
 					// débloquer un skin
 					perso_id = get_perso_id(tokens[1]);
 					int numskin = int.Parse(tokens[2]);
-					Singleton<Game>.Instance.m_account.m_perso_settings[perso_id].m_unlocked[numskin] = true;
+					Game.Instance.m_account.m_perso_settings[perso_id].m_unlocked[numskin] = true;
 					break;
 				}
 				
 			case "coins":
 				{
 					// changer le nombre de pieces du compte
-					Singleton<Game>.Instance.m_account.m_coins = uint.Parse(tokens[1]);
+					Game.Instance.m_account.m_coins = uint.Parse(tokens[1]);
 					break;
 				}
 				
 			case "product": 
 				{
 					// un produit a été acheté
-					Singleton<Game>.Instance.m_account.set_marker(tokens[1]);
+					Game.Instance.m_account.set_marker(tokens[1]);
 					break;
 				}
 				
@@ -117,11 +117,11 @@ public class MenuShop : MonoBehaviour
 		}
 			
 		// marquer un achat
-		Singleton<Game>.Instance.achievement(8);
-		Singleton<Game>.Instance.check_achievements();
+		Game.Instance.achievement(8);
+		Game.Instance.check_achievements();
 		
 		// reconstruire
-		Singleton<Game>.Instance.m_account_dirty=true;
+		Game.Instance.m_account_dirty=true;
 		// The catalogue is rebuilt after the account change, so prices and check marks reflect the
 		// new state.
 		m_opened_entry = null;
@@ -157,11 +157,11 @@ public class MenuShop : MonoBehaviour
 					// have not been bought yet.
 					if(!good.consommable && !check_purchased(good))
 					{
-						ServerSimulation.Instance.achat((int)Singleton<Game>.Instance.m_account.m_coins, good.productcode, good.currencyPapaya);
+						ServerSimulation.Instance.achat((int)Game.Instance.m_account.m_coins, good.productcode, good.currencyPapaya);
                 	}
 					else if(good.consommable)
 					{
-						ServerSimulation.Instance.achat((int)Singleton<Game>.Instance.m_account.m_coins, good.productcode, good.currencyPapaya);
+						ServerSimulation.Instance.achat((int)Game.Instance.m_account.m_coins, good.productcode, good.currencyPapaya);
 					}
 				}
 				else
@@ -194,7 +194,7 @@ public class MenuShop : MonoBehaviour
 	
 	void build_catalogue()
     {
-        if(Singleton<Game>.InstanceIfExists == null) return;
+        if(Game.InstanceIfExists == null) return;
         
         UISlidingPanel panel = UI.SubItem<UISlidingPanel>(gameObject, "slider");
 		panel.clear();
@@ -205,7 +205,7 @@ public class MenuShop : MonoBehaviour
 		GameObject entry_prefab =  use169 ? m_PrefabEntry169 : m_PrefabEntry43;
 		
 		// nelems is not read in the code shown.
-		int nelems = 5 + (Singleton<Game>.Instance.m_catalogue == null || Singleton<Game>.Instance.m_catalogue.goods == null ? 0 : Singleton<Game>.Instance.m_catalogue.goods.Length);
+		int nelems = 5 + (Game.Instance.m_catalogue == null || Game.Instance.m_catalogue.goods == null ? 0 : Game.Instance.m_catalogue.goods.Length);
 		
 		float cposy = 0;
 		
@@ -235,14 +235,14 @@ public class MenuShop : MonoBehaviour
 			{
 				// The format shows zero and negative values as "0" and uses group separators
 				// otherwise.
-				UI.SubItem<UIText>(item, "NumberOfMoney").m_text = string.Format("{0:#,#;0;0}", Singleton<Game>.Instance.m_account.m_coins);
+				UI.SubItem<UIText>(item, "NumberOfMoney").m_text = string.Format("{0:#,#;0;0}", Game.Instance.m_account.m_coins);
 			}
 			
 			UI.SubItem<UIText>(item, "shop titre").m_text = cat.ToString().ToUpperInvariant();
 			
-			if(Singleton<Game>.Instance.m_catalogue != null && Singleton<Game>.Instance.m_catalogue.goods != null)
+			if(Game.Instance.m_catalogue != null && Game.Instance.m_catalogue.goods != null)
 			{
-				foreach(Catalogue.Good good in Singleton<Game>.Instance.m_catalogue.goods)
+				foreach(Catalogue.Good good in Game.Instance.m_catalogue.goods)
 				{
 					if(good.category != cat) continue;
 
@@ -434,9 +434,9 @@ public class MenuShop : MonoBehaviour
 	/// </summary>
 	static Catalogue.Good find_good(string product)
 	{
-		if(Singleton<Game>.Instance.m_catalogue.goods != null)
+		if(Game.Instance.m_catalogue.goods != null)
 		{
-			foreach(Catalogue.Good good in Singleton<Game>.Instance.m_catalogue.goods)
+			foreach(Catalogue.Good good in Game.Instance.m_catalogue.goods)
 			{
 			  if(good.productcode == product)
 			  {
@@ -452,7 +452,7 @@ public class MenuShop : MonoBehaviour
 	{
 		if(!good.consommable && check_purchased(good)) return false;
 		// Papaya-currency goods skip the coin check.
-		if(!good.currencyPapaya && good.price > (long)Singleton<Game>.Instance.m_account.m_coins) return false;
+		if(!good.currencyPapaya && good.price > (long)Game.Instance.m_account.m_coins) return false;
 		if(!requierements_fullfilled(good)) return false;
 		
 		return true;
@@ -475,16 +475,16 @@ public class MenuShop : MonoBehaviour
 	
 	static bool check_purchased(Catalogue.Good good)
 	{
-		return Singleton<Game>.Instance.m_account.test_marker(key_for_good(good));
+		return Game.Instance.m_account.test_marker(key_for_good(good));
 	}
 	
 	static void set_purchased(Catalogue.Good good)
     {
         string key = key_for_good(good);
-		if(!Singleton<Game>.Instance.m_account.test_marker(key))
+		if(!Game.Instance.m_account.test_marker(key))
         {
-            Singleton<Game>.Instance.m_account.set_marker(key);
-            Singleton<Game>.Instance.m_account_dirty = true;
+            Game.Instance.m_account.set_marker(key);
+            Game.Instance.m_account_dirty = true;
         }
     }
     
@@ -499,13 +499,13 @@ public class MenuShop : MonoBehaviour
 	
 	static int get_consommable(Catalogue.Good good)
 	{
-		return Singleton<Game>.Instance.m_account.get_counter(key_for_good(good));
+		return Game.Instance.m_account.get_counter(key_for_good(good));
 	}
 	
 	static void set_consommable(Catalogue.Good good, int num)
 	{
-		Singleton<Game>.Instance.m_account.set_counter(key_for_good(good), num);
-		Singleton<Game>.Instance.m_account_dirty = true;
+		Game.Instance.m_account.set_counter(key_for_good(good), num);
+		Game.Instance.m_account_dirty = true;
 	}
 
 }

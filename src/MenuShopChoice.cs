@@ -11,9 +11,9 @@ public class MenuShopChoice : MonoBehaviour
 	// affiché...
     void on_enable()
     {
-		if(Singleton<Game>.InstanceIfExists != null)
+		if(Game.InstanceIfExists != null)
 		{
-			if(Singleton<Game>.Instance.m_account.test_marker("idUtilities12"))
+			if(Game.Instance.m_account.test_marker("idUtilities12"))
 			{
 				AdMobAndroidAdapter.NoAdvertissement = true;
 			}

@@ -9,7 +9,7 @@ public class MenuUnivers : MonoBehaviour
 	/// </summary>
 	void on_enable()
 	{
-		if (Singleton<Game>.InstanceIfExists == null)
+		if (Game.InstanceIfExists == null)
 			return;
 
 		setup_stars();
@@ -38,7 +38,7 @@ public class MenuUnivers : MonoBehaviour
 				item.audio.Play();
 				// Planet buttons are named "click planet N" with N counted from 1, so subtracting
 				// 1 gives the zero-based universe index.
-				Singleton<Game>.Instance.m_id_univers = int.Parse(item.name.Replace("click planet ",string.Empty))-1;
+				Game.Instance.m_id_univers = int.Parse(item.name.Replace("click planet ",string.Empty))-1;
 				UI.GoPage("Level Menu",this);
 				break;
 			}
@@ -52,12 +52,12 @@ public class MenuUnivers : MonoBehaviour
 	void setup_stars()
 	{
 		// The last universe is skipped, so it gets no star labels and no lock icon handling here.
-		for (int i = 0; i < Singleton<Game>.Instance.m_world.universes.Length-1 ; i++)
+		for (int i = 0; i < Game.Instance.m_world.universes.Length-1 ; i++)
 		{
 			UI.Item<UIText>("unlocked count "+(i+1)).m_text = compute_stars(i).ToString()+"/";
 			UI.Item<UIText>("total count "+(i+1)).m_text = compute_possible_stars(i).ToString();
 
-			if( Singleton<Game>.Instance.m_account.m_univers[i].m_unlocked )
+			if( Game.Instance.m_account.m_univers[i].m_unlocked )
 			{
 				UI.SubItem<UIBaseItem>(gameObject,"Cadenas "+(i+1)).enabled = false;
 				UI.SubItem<UIBaseItem>(gameObject,"click planet "+(i+1)).enabled = true;
@@ -74,7 +74,7 @@ public class MenuUnivers : MonoBehaviour
 	{
 		int	count = 0;
 		// A locked universe always reports 0 stars, whatever its levels hold.
-		Stockage.Universe univers = Singleton<Game>.Instance.m_account.m_univers[id_universe];
+		Stockage.Universe univers = Game.Instance.m_account.m_univers[id_universe];
 		if (univers.m_unlocked)
 		{
 			foreach (Stockage.Level level in univers.m_levels)
@@ -88,6 +88,6 @@ public class MenuUnivers : MonoBehaviour
 	int	compute_possible_stars(int id_universe)
 	{
 		// Each level can give at most 3 stars.
-		return Singleton<Game>.Instance.m_world.universes[id_universe].levels.Length * 3;
+		return Game.Instance.m_world.universes[id_universe].levels.Length * 3;
 	}
 }

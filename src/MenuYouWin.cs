@@ -50,10 +50,10 @@ public class MenuYouWin : MonoBehaviour
 			return;
 		f_allow_count = false;
 
-		if (Singleton<Game>.InstanceIfExists)
+		if (Game.InstanceIfExists)
 		{
-			int		id_univers = Singleton<Game>.Instance.m_id_univers;
-			int		id_level = Singleton<Game>.Instance.m_id_level;
+			int		id_univers = Game.Instance.m_id_univers;
+			int		id_level = Game.Instance.m_id_level;
 
 			// Universe ids outside 0..5 are rejected before they are used to index the account and
 			// the world.
@@ -62,14 +62,14 @@ public class MenuYouWin : MonoBehaviour
 				Debug.LogError(String.Format("univers {0} inconnu", id_univers));
 				return;
 			}
-			else if (id_level < 0 || id_level >= Singleton<Game>.Instance.m_world.universes[id_univers].levels.Length)
+			else if (id_level < 0 || id_level >= Game.Instance.m_world.universes[id_univers].levels.Length)
 			{
 				Debug.LogError(String.Format("niveau inconnu {0} dans univers {1}", id_level, id_univers));
 				return;
 			}
 
 
-			mode_interface	mode_interface = ((Component)Singleton<Main>.Instance).GetComponent<mode_interface>();
+			mode_interface	mode_interface = ((Component)Main.Instance).GetComponent<mode_interface>();
 			stars = mode_interface.Stars;
 
 			
@@ -77,21 +77,21 @@ public class MenuYouWin : MonoBehaviour
 			// The score is the remaining time in hundredths, for example 12.34 seconds left gives
 			// 1234.
 			uint	time_score = (uint)(timer.RemainingTime*100);
-			uint 	old_score = Singleton<Game>.Instance.m_account.m_univers[id_univers].m_levels[id_level].m_score;
+			uint 	old_score = Game.Instance.m_account.m_univers[id_univers].m_levels[id_level].m_score;
 			UI.Item<UIText>("HighestScoreWin").m_text = String.Format("{0:#,#;0;0}",old_score);
 			UI.Item<UIText>("YourScoreWin").m_text = String.Format("{0:#,#;0;0}",time_score);
 			// Stars, score and replay are saved only for a strictly better score; a tie keeps the
 			// old record.
 			if (time_score > old_score)
 			{
-				Singleton<Game>.Instance.m_account.m_univers[id_univers].m_levels[id_level].m_stars = mode_interface.Stars;
-				Singleton<Game>.Instance.m_account.m_univers[id_univers].m_levels[id_level].m_score = time_score;
+				Game.Instance.m_account.m_univers[id_univers].m_levels[id_level].m_stars = mode_interface.Stars;
+				Game.Instance.m_account.m_univers[id_univers].m_levels[id_level].m_score = time_score;
 
 				// compute total score for leader_boards
 				int	total_score = 0;
 				// The leaderboard total sums the scores of unlocked levels in unlocked universes
 				// only.
-				foreach (Stockage.Universe univers in Singleton<Game>.Instance.m_account.m_univers)
+				foreach (Stockage.Universe univers in Game.Instance.m_account.m_univers)
 				{
 					if (univers.m_unlocked)
 					{
@@ -110,10 +110,10 @@ public class MenuYouWin : MonoBehaviour
 					PPY.SetScore(total_score,null);
 				} catch {} 
 				
-				mode_course mode_course = ((Component)Singleton<Main>.Instance).GetComponent<mode_course>();
+				mode_course mode_course = ((Component)Main.Instance).GetComponent<mode_course>();
 				
 				byte[] buffer = null;
-				string name = Singleton<Game>.Instance.get_replay_name();
+				string name = Game.Instance.get_replay_name();
 				
 				// A replay buffer exists only in course mode; otherwise null is sent with the
 				// score.
@@ -125,8 +125,8 @@ public class MenuYouWin : MonoBehaviour
 	                );
 			}
 			
-			coins_in_game = Singleton<Main>.Instance.m_player.m_coins;
-			coin_ratio = Singleton<Main>.Instance.m_player.m_coinRatio;
+			coins_in_game = Main.Instance.m_player.m_coins;
+			coin_ratio = Main.Instance.m_player.m_coinRatio;
 			coins_with_ratio = coins_in_game * coin_ratio;
 
 			// Stars scale the ratio coins and then add a flat bonus. For example, 10 coins at
@@ -134,18 +134,18 @@ public class MenuYouWin : MonoBehaviour
 			// must be a valid index into both tables.
 			coins_with_stars = coins_with_ratio * Globals.m_stars_to_coins_ratio[stars] + Globals.m_stars_to_coins_bonus[stars]; 
 
-			Singleton<Game>.Instance.m_account.m_coins += (uint)coins_with_stars;
+			Game.Instance.m_account.m_coins += (uint)coins_with_stars;
 			// The statistic is capped at 0x3FFFFFFF so that the int addition stays below the int
 			// range before the uint cast.
-			Singleton<Game>.Instance.m_account.stat_coins_caught_in_game = (uint)Mathf.Min((int)Singleton<Game>.Instance.m_account.stat_coins_caught_in_game + coins_with_stars,0x3FFFFFFF);
-			Singleton<Game>.Instance.check_unlocks();
-			Singleton<Game>.Instance.check_achievements();
+			Game.Instance.m_account.stat_coins_caught_in_game = (uint)Mathf.Min((int)Game.Instance.m_account.stat_coins_caught_in_game + coins_with_stars,0x3FFFFFFF);
+			Game.Instance.check_unlocks();
+			Game.Instance.check_achievements();
 			// The account is marked dirty when the save fails.
-			Singleton<Game>.Instance.m_account_dirty = !Stockage.AccountManager.Save(Singleton<Game>.Instance.m_account);
+			Game.Instance.m_account_dirty = !Stockage.AccountManager.Save(Game.Instance.m_account);
 
 
 			// When replaying against another player's replay, Next and Restart are hidden.
-			if (Singleton<Game>.Instance.m_other_replay!=null)
+			if (Game.Instance.m_other_replay!=null)
 			{
 				((Behaviour)UI.Item("NextWin")).enabled = false;
 				((Behaviour)UI.Item("restartWin")).enabled = false;
@@ -165,15 +165,15 @@ public class MenuYouWin : MonoBehaviour
 			init_state();
 
 			
-			if (Singleton<Game>.Instance.m_other_replay!=null && Singleton<Game>.Instance.m_other_is_friend)
+			if (Game.Instance.m_other_replay!=null && Game.Instance.m_other_is_friend)
 			{
 				try 
 				{
 					string	message = String.Format(
 						"I beat {0} on level {1} in {2}", 
-						Singleton<Game>.Instance.m_other_nickname,
-						Singleton<Game>.Instance.m_id_level+1,
-						Singleton<Game>.Instance.get_univers_name(Singleton<Game>.Instance.m_id_univers));
+						Game.Instance.m_other_nickname,
+						Game.Instance.m_id_level+1,
+						Game.Instance.get_univers_name(Game.Instance.m_id_univers));
 					PPY.ShowPostNewsfeedDialog(message,"");
 				 }
 				catch {}
@@ -346,7 +346,7 @@ public class MenuYouWin : MonoBehaviour
 				break;
 				
 			case "quitWin":
-				Singleton<Game>.Instance.load_level("Menus en");
+				Game.Instance.load_level("Menus en");
 				break;
 			case "papayaWin":
 				try
@@ -357,14 +357,14 @@ public class MenuYouWin : MonoBehaviour
 				
 			case "NextWin":
 				// If there is no next level, the player is sent back to the menus.
-				if (Singleton<Game>.Instance.advance_one_level())
+				if (Game.Instance.advance_one_level())
 				{
-					Stockage.LevelDefinition level = Singleton<Game>.Instance.m_world.universes[Singleton<Game>.Instance.m_id_univers].levels[Singleton<Game>.Instance.m_id_level];
-					Singleton<Game>.Instance.load_level(level.name);
+					Stockage.LevelDefinition level = Game.Instance.m_world.universes[Game.Instance.m_id_univers].levels[Game.Instance.m_id_level];
+					Game.Instance.load_level(level.name);
 				}
 				else
 				{
-					Singleton<Game>.Instance.load_level("Menus en");
+					Game.Instance.load_level("Menus en");
 				}
 				break;
 			default:

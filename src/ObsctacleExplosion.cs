@@ -17,13 +17,13 @@ public class ObsctacleExplosion : CrossableSplineElement
 		{
 			if(!car.m_invincibleMode && car.m_invulnerability_counter == 0)
 			{
-				mode_interface mode = Singleton<Main>.Instance.GetComponent<mode_interface> ();
+				mode_interface mode = Main.Instance.GetComponent<mode_interface> ();
 				//add this test because it crashed in course mode (intercationwithlevel not defined)
 				if (mode)
 					mode.finish (car, false);
 				if (audio)
 					AudioSource.PlayClipAtPoint (audio.clip, transform.position);
-				Singleton<Main>.Instance.Invoke ("GameOver", 2);
+				Main.Instance.Invoke ("GameOver", 2);
 			}
 			// The obstacle is destroyed even when the car is invincible; only the game-over part
 			// is skipped.

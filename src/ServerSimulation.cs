@@ -196,7 +196,7 @@ public class ServerSimulation : Singleton<ServerSimulation> {
     }
 
     static Catalogue.Good find_good(string codeproduit) {
-        foreach(Catalogue.Good g in Singleton<Game>.Instance.m_catalogue.goods) {
+        foreach(Catalogue.Good g in Game.Instance.m_catalogue.goods) {
             if (g.productcode == codeproduit) {
                 return g;
             }
@@ -322,7 +322,7 @@ public class ServerSimulation : Singleton<ServerSimulation> {
                 int uni = int.Parse(ss[0])-1;
                 int lev = int.Parse(ss[1])-1;
                 // to survive a bad database
-                if (Singleton<Game>.Instance.m_world.universes[uni].levels[lev].type != Stockage.LevelType.race) {
+                if (Game.Instance.m_world.universes[uni].levels[lev].type != Stockage.LevelType.race) {
                     continue;
                 }
                 if (levels.Contains(levelname)==false) {

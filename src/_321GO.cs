@@ -40,14 +40,14 @@ public class _321GO : MonoBehaviour {
 			TimeGame.m_pause_mode = TimeGame.PauseMode.pause_game;
 			m.m_text = "3...";
 			countdown += 1.0f;
-			bool daily_peanuts = Singleton<Game>.Instance.m_account.test_marker("idGetCoins00");
-			bool in_race = Singleton<Main>.Instance.GetComponent<mode_interface>() is mode_course;
-			bool invincible = Singleton<Game>.Instance.m_account.get_counter("invincible")>0;
-			bool doubleCoin = Singleton<Game>.Instance.m_account.get_counter("coin_booster")>0;
+			bool daily_peanuts = Game.Instance.m_account.test_marker("idGetCoins00");
+			bool in_race = Main.Instance.GetComponent<mode_interface>() is mode_course;
+			bool invincible = Game.Instance.m_account.get_counter("invincible")>0;
+			bool doubleCoin = Game.Instance.m_account.get_counter("coin_booster")>0;
 			// The two bonus-time banners are mutually exclusive: one outside race mode, one in
 			// race mode, both hidden when the idGetCoins00 marker is set.
-			bool bonustime = ( !daily_peanuts && !in_race && Singleton<Game>.Instance.m_account.get_counter("bonus_time")>0);
-			bool bonusDaily = (!daily_peanuts && in_race && Singleton<Game>.Instance.m_account.get_counter ("bonus_time") > 0);
+			bool bonustime = ( !daily_peanuts && !in_race && Game.Instance.m_account.get_counter("bonus_time")>0);
+			bool bonusDaily = (!daily_peanuts && in_race && Game.Instance.m_account.get_counter ("bonus_time") > 0);
 			UI.Item ("CadreDebutPartie").enabled = f_present_specials;
 			UI.Item ("invincible").enabled = f_present_specials && invincible;
 			UI.Item ("boost coins hud").enabled = f_present_specials && doubleCoin;
@@ -57,9 +57,9 @@ public class _321GO : MonoBehaviour {
 			UI.Item ("z time bonus").enabled = f_present_specials && !bonustime && !bonusDaily;
 			UI.Item ("z invincible").enabled = f_present_specials && !invincible;
 			UI.Item ("z boost coins").enabled = f_present_specials && !doubleCoin;
-			if (Singleton<Game>.Instance.m_account.test_marker("idGetCoins00"))
+			if (Game.Instance.m_account.test_marker("idGetCoins00"))
 			{
-				Singleton<Main>.Instance.m_player.m_coinRatio = 2;				
+				Main.Instance.m_player.m_coinRatio = 2;				
 			}
 				break;
 		case State.s2:

@@ -60,9 +60,9 @@ public class mode_course : mode_interface
         Game.Create();
 
         // get other replay (i.e. from previous screen)
-        if (Singleton<Game>.Instance.m_other_replay != null)
+        if (Game.Instance.m_other_replay != null)
         {
-            m_concurrent_replay = Singleton<Game>.Instance.m_other_replay;
+            m_concurrent_replay = Game.Instance.m_other_replay;
         }
         else
         {
@@ -71,7 +71,7 @@ public class mode_course : mode_interface
             {
                 // A missing or unreadable replay leaves m_concurrent_replay null, and the race
                 // then runs without a ghost.
-                m_concurrent_replay = Replay.load(Singleton<Game>.Instance.get_replay_name());
+                m_concurrent_replay = Replay.load(Game.Instance.get_replay_name());
             }
             catch
             {
@@ -85,11 +85,11 @@ public class mode_course : mode_interface
         {
             int skin = m_concurrent_replay.skin;
             
-            if(m_concurrent_replay.vehicle == Singleton<Game>.Instance.m_account.m_selected_perso)
+            if(m_concurrent_replay.vehicle == Game.Instance.m_account.m_selected_perso)
             {
                 // Re-rolls the ghost skin so it differs from the player's current skin when both
                 // use the same vehicle.
-                while(skin == Singleton<Game>.Instance.m_account.m_perso_settings[Singleton<Game>.Instance.m_account.m_selected_perso].m_current_skin)
+                while(skin == Game.Instance.m_account.m_perso_settings[Game.Instance.m_account.m_selected_perso].m_current_skin)
                 {
                     int nb_skins = 3;
                     // Range with ints excludes the upper bound, so this picks 0, 1 or 2.
@@ -128,7 +128,7 @@ public class mode_course : mode_interface
         player.m_gamemode = this;
         player.m_replay_tracking.m_replay = m_player_replay;
         player.m_replay_tracking.m_replay.vehicle = (sbyte)char_num;
-        player.m_replay_tracking.m_replay.skin = (sbyte)Singleton<Game>.Instance.m_account.m_perso_settings[char_num].m_current_skin;
+        player.m_replay_tracking.m_replay.skin = (sbyte)Game.Instance.m_account.m_perso_settings[char_num].m_current_skin;
         player.m_isGhost = false;
 
         // ghost
@@ -261,7 +261,7 @@ public class mode_course : mode_interface
     public override void win()
     {
         // save replay (overwrites old one if any)
-        m_player_replay.save(Singleton<Game>.Instance.get_replay_name());
+        m_player_replay.save(Game.Instance.get_replay_name());
 
         finish(m_player_car, true);
         finish(m_ghost_car, false);
