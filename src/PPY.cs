@@ -36,7 +36,7 @@ public class PPY : MonoBehaviour
 	/// Settings string sent to the SDK: "key:value" pairs each ending in ';'. It is built once from
 	/// the fields above, so changing them at runtime has no effect.
 	/// </summary>
-	private static string c = "apiKey:"+apiKey+";chinaApiKey:"+chinaAPIKey+";AndroidMapsAPIKey:"+AndroidMapsAPIKey+";SNSRegion:"+SNSRegion+";timeToShowRegistration:"+timeToShowRegistration+";billingChannels:"+billingChannels+";LeaderboardVisible:"+LeaderboardVisible+";SkipVisible:"+SkipVisible+";";
+	private static string settings = "apiKey:"+apiKey+";chinaApiKey:"+chinaAPIKey+";AndroidMapsAPIKey:"+AndroidMapsAPIKey+";SNSRegion:"+SNSRegion+";timeToShowRegistration:"+timeToShowRegistration+";billingChannels:"+billingChannels+";LeaderboardVisible:"+LeaderboardVisible+";SkipVisible:"+SkipVisible+";";
 	
 	public static void Init()
 	{
@@ -47,7 +47,7 @@ public class PPY : MonoBehaviour
 		AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
 		
-		clsPapaya.CallStatic("init", activity, c);
+		clsPapaya.CallStatic("init", activity, settings);
 	}
 	
 	public static void ShowPostNewsfeedDialog(string message, string uri = "")
