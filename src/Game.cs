@@ -270,11 +270,11 @@ public class Game : Singleton<Game>
 	private void cb_achievement(string message)
 	{
 		string[] parsing = message.Split(new Char[] { ';' });
-		int statusValue = int.Parse(parsing[0]);
+		int ppyId = int.Parse(parsing[0]);
 		string unlockValue = parsing[1];
-		print( "onUnlock:" + statusValue + ";newUnlock=" + unlockValue );
+		print( "onUnlock:" + ppyId + ";newUnlock=" + unlockValue );
 
-		int id = statusValue - 2006;
+		int id = ppyId - 2006;
 
 		m_account.m_achievement[id] = AchievementState.done_and_synchronized;
 		m_account_dirty = true;
