@@ -82,10 +82,10 @@ public class ServerSimulation : Singleton<ServerSimulation> {
             doc.XmlResolver = null;
             doc.LoadXml(xml_info);
 
-            string cbs_id = doc.DocumentElement.SelectSingleNode("/response/auth").InnerText;
-            if (cbs_id == "1") {
+            string cbs_auth = doc.DocumentElement.SelectSingleNode("/response/auth").InnerText;
+            if (cbs_auth == "1") {
                 cbs_session = doc.DocumentElement.SelectSingleNode("/response/sess").InnerText;
-                Debug.Log(">>> loggued in !"+ cbs_id);
+                Debug.Log(">>> loggued in !"+ cbs_auth);
             } else {
                 string err = doc.DocumentElement.SelectSingleNode("/response/error").InnerText;
                 Debug.LogError("Login : server refuses connection :" + err);
