@@ -393,7 +393,6 @@ public class ServerSimulation : Singleton<ServerSimulation> {
         yield return getreplay;
         if (string.IsNullOrEmpty(getreplay.error)) {
             Debug.Log("replay download completed");
-            int size = getreplay.size;
             ld.bytes = getreplay.bytes;
             yield break;
         } else {
