@@ -69,7 +69,7 @@ public class MenuYouWin : MonoBehaviour
 			}
 
 
-			mode_interface	mode_interface = ((Component)Main.Instance).GetComponent<mode_interface>();
+			mode_interface	mode_interface = Main.Instance.GetComponent<mode_interface>();
 			stars = mode_interface.Stars;
 
 			
@@ -110,7 +110,7 @@ public class MenuYouWin : MonoBehaviour
 					PPY.SetScore(total_score,null);
 				} catch {} 
 				
-				mode_course mode_course = ((Component)Main.Instance).GetComponent<mode_course>();
+				mode_course mode_course = Main.Instance.GetComponent<mode_course>();
 				
 				byte[] buffer = null;
 				string name = Game.Instance.get_replay_name();
@@ -147,18 +147,18 @@ public class MenuYouWin : MonoBehaviour
 			// When replaying against another player's replay, Next and Restart are hidden.
 			if (Game.Instance.m_other_replay!=null)
 			{
-				((Behaviour)UI.Item("NextWin")).enabled = false;
-				((Behaviour)UI.Item("restartWin")).enabled = false;
+				UI.Item("NextWin").enabled = false;
+				UI.Item("restartWin").enabled = false;
 			}
 			else
 			{
-				((Behaviour)UI.Item("NextWin")).enabled = true;
-				((Behaviour)UI.Item("restartWin")).enabled = true;
+				UI.Item("NextWin").enabled = true;
+				UI.Item("restartWin").enabled = true;
 			}
 
-			((Behaviour)UI.Item("Etoile1")).enabled = stars >= 1;
-			((Behaviour)UI.Item("Etoile2")).enabled = stars >= 2;
-			((Behaviour)UI.Item("Etoile3")).enabled = stars >= 3;
+			UI.Item("Etoile1").enabled = stars >= 1;
+			UI.Item("Etoile2").enabled = stars >= 2;
+			UI.Item("Etoile3").enabled = stars >= 3;
 			
 			// The counter starts from the raw coins and counts up to the boosted totals.
 			coin_amount = coins_in_game;
@@ -202,19 +202,19 @@ public class MenuYouWin : MonoBehaviour
 		switch (state)
 		{
 		case State.first_display:
-			((Behaviour)UI.Item("Etoile1")).enabled = false;
-			((Behaviour)UI.Item("Etoile2")).enabled = false;
-			((Behaviour)UI.Item("Etoile3")).enabled = false;
-			((Behaviour)UI.Item("BonusX2Win")).enabled = false;
-			((Behaviour)UI.Item("BonusX3Win")).enabled = false;
-			((Behaviour)UI.Item("BonusStarsWin")).enabled = false;
+			UI.Item("Etoile1").enabled = false;
+			UI.Item("Etoile2").enabled = false;
+			UI.Item("Etoile3").enabled = false;
+			UI.Item("BonusX2Win").enabled = false;
+			UI.Item("BonusX3Win").enabled = false;
+			UI.Item("BonusStarsWin").enabled = false;
 			UI.Item<UIText>("scoreWin").m_text = String.Format("{0:#,#;0;0}", coins_in_game);
 			wait_time = 1.0f;
 			break;
 		case State.star1:
 			if (stars >= 1 )
 			{
-				((Behaviour)UI.Item("Etoile1")).enabled = true;
+				UI.Item("Etoile1").enabled = true;
 				UI.Item("Etoile1").pulse();
 				wait_time = 1.0f;
 			}
@@ -222,7 +222,7 @@ public class MenuYouWin : MonoBehaviour
 		case State.star2:
 			if (stars >= 2 )
 			{
-				((Behaviour)UI.Item("Etoile2")).enabled = true;
+				UI.Item("Etoile2").enabled = true;
 				UI.Item("Etoile2").pulse();
 				wait_time = 1.0f;
 			}
@@ -230,29 +230,29 @@ public class MenuYouWin : MonoBehaviour
 		case State.star3:
 			if (stars >= 3 )
 			{
-				((Behaviour)UI.Item("Etoile3")).enabled = true;
+				UI.Item("Etoile3").enabled = true;
 				UI.Item("Etoile3").pulse();
 				wait_time = 1.0f;
 			}
 			break;
 		case State.coin_booster:
-			((Behaviour)UI.Item("BonusX2Win")).enabled = coin_ratio==2;
-			((Behaviour)UI.Item("BonusX3Win")).enabled = coin_ratio==3;
+			UI.Item("BonusX2Win").enabled = coin_ratio==2;
+			UI.Item("BonusX3Win").enabled = coin_ratio==3;
 			// Dividing the gap by 4 makes each count-up take about 4 seconds whatever the amount.
 			coin_speed = (coins_with_ratio-coin_amount)/4.0f;
 			break;
 		case State.star_booster:
-			((Behaviour)UI.Item("BonusX2Win")).enabled = false;
-			((Behaviour)UI.Item("BonusX3Win")).enabled = false;
-			((Behaviour)UI.Item("BonusStarsWin")).enabled = true;
+			UI.Item("BonusX2Win").enabled = false;
+			UI.Item("BonusX3Win").enabled = false;
+			UI.Item("BonusStarsWin").enabled = true;
 			// The star bonus continues from wherever coin_amount stopped, not from
 			// coins_with_ratio.
 			coin_speed = (coins_with_stars-coin_amount)/4.0f;
 			break;
 		case State.idle:
-			((Behaviour)UI.Item("BonusX2Win")).enabled = false;
-			((Behaviour)UI.Item("BonusX3Win")).enabled = false;
-			((Behaviour)UI.Item("BonusStarsWin")).enabled = false;
+			UI.Item("BonusX2Win").enabled = false;
+			UI.Item("BonusX3Win").enabled = false;
+			UI.Item("BonusStarsWin").enabled = false;
 			// The exact final total is written, because the float counter can overshoot.
 			UI.Item<UIText>("scoreWin").m_text = String.Format("{0:#,#;0;0}", coins_with_stars);
 			break;
