@@ -39,7 +39,7 @@ public class MenuAchievement : MonoBehaviour
 			template.transform.parent = m_slider.transform;
 
 			// positionne le template
-			UIArea area = template.GetComponent<UIArea>() as UIArea;
+			UIArea area = template.GetComponent<UIArea>();
 			UIText title = UI.SubItem<UIText>( template, "titre" );
 			UIText description = UI.SubItem<UIText>( template, "description" );
 			UIImage icon = UI.SubItem<UIImage>( template, "icon" );

@@ -18,7 +18,7 @@ public class MenuGameOver : MonoBehaviour
 	{
 		uint highest = 0;
 		// Without a game, or with out-of-range universe or level ids, the highest score stays 0.
-		if ( ( bool ) Game.InstanceIfExists ) {
+		if ( Game.InstanceIfExists ) {
 			int iu = Game.Instance.m_id_univers;
 			int il = Game.Instance.m_id_level;
 			// si la partie est legal, on ajoute les informations de l'univers/level de la partie

@@ -67,7 +67,7 @@ public class MenuPause : MonoBehaviour
 
 			// Restarts the countdown, if one exists, when play resumes.
 			_321GO go = FindObjectOfType( typeof( _321GO ) ) as _321GO;
-			if ( ( bool ) go ) {
+			if ( go ) {
 				go.Start();
 			}
 		}
