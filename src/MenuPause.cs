@@ -9,7 +9,7 @@ public class MenuPause : MonoBehaviour
 	/// <summary>
 	/// Static because pause() is static; it keeps the mode to restore on resume.
 	/// </summary>
-	static TimeGame.PauseMode mem_pause = 0;
+	static TimeGame.PauseMode mem_pause = TimeGame.PauseMode.none;
 	void Awake()
 	{
 		Game.Create();
