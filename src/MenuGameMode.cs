@@ -47,9 +47,9 @@ public class MenuGameMode : MonoBehaviour
 		int stars = 0;
 		int max_stars = 0;
 		// Stops at Length - 1, so the last universe is left out of both totals.
-		for ( int id_init_ = 0; id_init_ < Game.Instance.m_world.universes.Length - 1; id_init_++ ) {
-			stars += compute_stars(id_init_);
-			max_stars += compute_possible_stars( id_init_ );
+		for ( int id_universe = 0; id_universe < Game.Instance.m_world.universes.Length - 1; id_universe++ ) {
+			stars += compute_stars(id_universe);
+			max_stars += compute_possible_stars( id_universe );
 		}
 		UI.Item<UIText>("unlocked count world").m_text = stars.ToString() + "/";
 		UI.Item<UIText>("total count world").m_text = max_stars.ToString();
