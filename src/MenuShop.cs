@@ -204,9 +204,6 @@ public class MenuShop : MonoBehaviour
 		bool use169 = ((float)Screen.width / (float)Screen.height) > 1.6f;
 		GameObject entry_prefab =  use169 ? m_PrefabEntry169 : m_PrefabEntry43;
 		
-		// nelems is not read in the code shown.
-		int nelems = 5 + (Game.Instance.m_catalogue == null || Game.Instance.m_catalogue.goods == null ? 0 : Game.Instance.m_catalogue.goods.Length);
-		
 		float cposy = 0;
 		
 		int index = 0;
