@@ -14,8 +14,8 @@ public class GUITransformer : MonoBehaviour {
 			
 			// The smaller axis scale is kept so that the native layout fits the screen without
 			// stretching. For example, 960x640 on a 1920x1080 screen uses min(2, 1.6875).
-			float scaleX = (float)Screen.width / m_nativeUIResolution.x;
-			float scaleY = (float)Screen.height / m_nativeUIResolution.y;
+			float scaleX = Screen.width / m_nativeUIResolution.x;
+			float scaleY = Screen.height / m_nativeUIResolution.y;
 	        m_uiResScaleFactor = scaleX;
 	        if (scaleY < scaleX)
 	        {
@@ -32,7 +32,7 @@ public class GUITransformer : MonoBehaviour {
 	{
 		// A copy is returned, so the caller's style keeps its native font size.
 		GUIStyle styleCopy = new GUIStyle(_guiStyle);
-		styleCopy.fontSize = (int)((float)_guiStyle.fontSize * m_uiResScaleFactor);
+		styleCopy.fontSize = (int)(_guiStyle.fontSize * m_uiResScaleFactor);
 
 		return styleCopy;
 	}
