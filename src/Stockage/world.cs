@@ -271,8 +271,7 @@ namespace Stockage
             try
             {
                 var data = Crypto.Decrypt(File.ReadAllBytes(n), n);
-                var a = (Account)BinaryStorage.FromBytes(data);
-                return a;
+                return (Account)BinaryStorage.FromBytes(data);
             }
             catch
             {
