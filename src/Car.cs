@@ -581,9 +581,9 @@ internal class CarStateOnSpline : FSM_State<Car>
         bool boosting = boostAcceleration > 2; // to force car animation boost
         
         // Better movement
-        float decelerateToAverage = m_fsm.m_KAccelerateToAverage * (m_fsm.m_speedAverage - m_fsm.m_speedMin) * Mathf.Clamp01(Mathf.InverseLerp(m_fsm.m_speedAverage, m_fsm.m_speedMin, speedMagnitude));
+        float accelerateToAverage = m_fsm.m_KAccelerateToAverage * (m_fsm.m_speedAverage - m_fsm.m_speedMin) * Mathf.Clamp01(Mathf.InverseLerp(m_fsm.m_speedAverage, m_fsm.m_speedMin, speedMagnitude));
         // Slows the car above average, up to m_KDecelerateToAverage at maximum speed.
-        float accelerateToAverage = -m_fsm.m_KDecelerateToAverage * Mathf.Clamp01(Mathf.InverseLerp(m_fsm.m_speedAverage, m_fsm.m_speedMax, speedMagnitude));
+        float decelerateToAverage = -m_fsm.m_KDecelerateToAverage * Mathf.Clamp01(Mathf.InverseLerp(m_fsm.m_speedAverage, m_fsm.m_speedMax, speedMagnitude));
 
         // Go up above
         float upboost = 0.0f;
@@ -596,7 +596,7 @@ internal class CarStateOnSpline : FSM_State<Car>
         }
 
         acceleration += m_fsm.m_gravityOnSpline * gravityT;
-        acceleration += carOrientationSign * (upboost + decelerateToAverage + boostAcceleration + accelerateToAverage);
+        acceleration += carOrientationSign * (upboost + accelerateToAverage + boostAcceleration + decelerateToAverage);
 
         // Signed speed along the tangent, limited to the maximum in either direction.
         sign = Mathf.Clamp(sign + acceleration * dt, -m_fsm.m_speedMax, m_fsm.m_speedMax);
