@@ -483,8 +483,8 @@ internal class CarStateInAir : FSM_State<Car>
             float p1 = Vector3.Dot(m_fsm.m_speed, gravityUnit);
             // Removes two thirds of the vertical speed component for orientation only, so the nose
             // points less steeply than the actual motion.
-            Vector3 m_newSpeed = m_fsm.m_speed - 0.66f * p1 * gravityUnit;
-            m_fsm.transform.LookAt(m_fsm.transform.position + m_newSpeed, -gravityUnit);
+            Vector3 newSpeed = m_fsm.m_speed - 0.66f * p1 * gravityUnit;
+            m_fsm.transform.LookAt(m_fsm.transform.position + newSpeed, -gravityUnit);
             m_fsm.transform.position = Misc.ToVector3(movement.endPoint);
             if (m_falling_countdown > 0)
             {
@@ -565,7 +565,7 @@ internal class CarStateOnSpline : FSM_State<Car>
         float gravityNT = Mathf.Abs(gravityT);
         float speedMagnitude = m_fsm.m_speed.magnitude;
 
-        float sign = carOrientationSign * speedMagnitude;
+        float signedSpeed = carOrientationSign * speedMagnitude;
         float acceleration = 0f;
 
         // Manage CAN
@@ -599,10 +599,10 @@ internal class CarStateOnSpline : FSM_State<Car>
         acceleration += carOrientationSign * (upboost + accelerateToAverage + boostAcceleration + decelerateToAverage);
 
         // Signed speed along the tangent, limited to the maximum in either direction.
-        sign = Mathf.Clamp(sign + acceleration * dt, -m_fsm.m_speedMax, m_fsm.m_speedMax);
+        signedSpeed = Mathf.Clamp(signedSpeed + acceleration * dt, -m_fsm.m_speedMax, m_fsm.m_speedMax);
 
         float previousDistance = m_fsm.m_currentDistanceOnSpline;
-        m_fsm.m_currentDistanceOnSpline += sign * dt;
+        m_fsm.m_currentDistanceOnSpline += signedSpeed * dt;
         if (m_fsm.m_isGhost)
             m_fsm.m_currentDistanceOnSpline += 10 * Vector3.Dot(m_fsm.m_replay_tracking.m_pos - m_fsm.transform.position, tangent) * dt;
 
@@ -716,7 +716,7 @@ internal class CarStateOnSpline : FSM_State<Car>
                     m_fsm.m_currentDistanceOnSpline = Mathf.Repeat(m_fsm.m_currentDistanceOnSpline, currentSpline.Length);
                     // Rebuilt from the wrapped distance so the turn-back test below does not see a
                     // jump across the loop seam as reversing.
-                    previousDistance = m_fsm.m_currentDistanceOnSpline - sign * dt;
+                    previousDistance = m_fsm.m_currentDistanceOnSpline - signedSpeed * dt;
                 }
                 else
                 {
@@ -729,8 +729,8 @@ internal class CarStateOnSpline : FSM_State<Car>
 
                     tangent = nextSpline.GetTangent(c);
                     carOrientationSign = Mathf.Sign(Vector3.Dot(m_fsm.transform.forward.normalized, tangent));
-                    sign = carOrientationSign * Mathf.Abs(sign);
-                    previousDistance = m_fsm.m_currentDistanceOnSpline - sign * dt;
+                    signedSpeed = carOrientationSign * Mathf.Abs(signedSpeed);
+                    previousDistance = m_fsm.m_currentDistanceOnSpline - signedSpeed * dt;
 
                     spline = m_fsm.m_currentSpline;
                     m_fsm.m_wantedEulerAnglesInSplineRef.x = 0;
@@ -758,16 +758,16 @@ internal class CarStateOnSpline : FSM_State<Car>
             {
                 // Slowing grows with the square of speed; the 1/dt cap keeps a single step from
                 // reversing the direction.
-                case SplineType.SlowDown: sign -= Mathf.Min(5 * sign * sign / (100 * 100), 1 / dt) * sign * dt; break;
+                case SplineType.SlowDown: signedSpeed -= Mathf.Min(5 * signedSpeed * signedSpeed / (100 * 100), 1 / dt) * signedSpeed * dt; break;
                 // Pushes at 0.6 of max per second in the direction of travel, allowing up to twice
                 // max speed.
-                case SplineType.SpeedUp: sign += (Mathf.Sign(sign) * 0.6f) * m_fsm.m_speedMax * dt; sign = Mathf.Clamp(sign, -2 * m_fsm.m_speedMax, 2 * m_fsm.m_speedMax); break;
+                case SplineType.SpeedUp: signedSpeed += (Mathf.Sign(signedSpeed) * 0.6f) * m_fsm.m_speedMax * dt; signedSpeed = Mathf.Clamp(signedSpeed, -2 * m_fsm.m_speedMax, 2 * m_fsm.m_speedMax); break;
             }
 
             float finalCursor = spline.DistanceToCursor(m_fsm.m_currentDistanceOnSpline);
             Vector3 finalPosition = spline.GetPointOnSegment(finalCursor);
             finalPosition += m_fsm.transform.up * spline.m_radius;
-            m_fsm.m_speed = tangent * sign;
+            m_fsm.m_speed = tangent * signedSpeed;
             m_fsm.transform.position = finalPosition;
 
             // Soft rotation around Y
