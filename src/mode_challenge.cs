@@ -71,9 +71,9 @@ public class mode_challenge : mode_interface
         float timeSec = newtime;
         // Seconds within the current minute, e.g. 75.5 gives 15.5 and then minute 1, shown as
         // "01:15.50".
-        float milliSec = Mathf.Repeat(timeSec, 60);
-        int minute = Mathf.FloorToInt((timeSec - milliSec) / 60);
-        guitemps.m_text = string.Format("{0:00}:{1:00.00}", minute, milliSec);
+        float seconds = Mathf.Repeat(timeSec, 60);
+        int minute = Mathf.FloorToInt((timeSec - seconds) / 60);
+        guitemps.m_text = string.Format("{0:00}:{1:00.00}", minute, seconds);
     }
 
     void OnTimerAlarm()

@@ -238,11 +238,11 @@ public class mode_course : mode_interface
 
         // display time
         float timeSec = newtime;
-        float milliSec = Mathf.Repeat(timeSec, 60);
+        float seconds = Mathf.Repeat(timeSec, 60);
         // Unlike the challenge mode, this truncates timeSec/60 directly, which gives the same
         // minute for non-negative times.
         int minute = (int)(timeSec / 60);
-        guitemps.m_text = string.Format("{0:00}:{1:00.00}", minute, milliSec);
+        guitemps.m_text = string.Format("{0:00}:{1:00.00}", minute, seconds);
     }
 
     public override void gameover()
