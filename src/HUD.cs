@@ -21,7 +21,7 @@ public class HUD : MonoBehaviour
 		// assign through this property.
 		set {
 			m_current_ammo = value;
-			( UI.Item( "item to use graph" ) as UIImage ).Image = m_ammoTexture[ (int)m_current_ammo ] as Texture ;
+			( UI.Item( "item to use graph" ) as UIImage ).Image = m_ammoTexture[ (int)m_current_ammo ];
 		}
 	}
 
@@ -172,7 +172,7 @@ public class HUD : MonoBehaviour
 					Main.Instance.CancelInvoke( "GameOver" );
 
 					// audio
-					if ( ( bool ) bi.audio ){
+					if ( bi.audio ){
 						bi.audio.Play();
 					}
 
@@ -195,7 +195,7 @@ public class HUD : MonoBehaviour
 				Game.Instance.m_account_dirty = true;
 
 				// audio
-				if ( ( bool ) bi.audio ) {
+				if ( bi.audio ) {
 					bi.audio.Play();
 				}
 				// Only one bonus is consumed per frame, even if several buttons are pressed
@@ -213,7 +213,7 @@ public class HUD : MonoBehaviour
 				Game.Instance.m_account_dirty = true;
 
 				// audio
-				if ( ( bool ) bi.audio ) {
+				if ( bi.audio ) {
 					bi.audio.Play();
 				}
 				return;
@@ -228,7 +228,7 @@ public class HUD : MonoBehaviour
 				Game.Instance.m_account_dirty = true;
 
 				// audio
-				if ( ( bool ) bi.audio ) {
+				if ( bi.audio ) {
 					bi.audio.Play();
 				}
 				return;
@@ -240,7 +240,7 @@ public class HUD : MonoBehaviour
 				Game.Instance.m_account_dirty = true;
 
 				// audio
-				if ( ( bool ) bi.audio ) {
+				if ( bi.audio ) {
 					bi.audio.Play();
 				}
 				return;
