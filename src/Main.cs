@@ -38,8 +38,7 @@ public class Main : Singleton<Main>
 		base.Awake();
 		TimeGame.reset();
 
-		CollisionManager colManager = CollisionManager.Instance;
-		colManager.Init();
+		CollisionManager.Instance.Init();
 
 		mode_interface mode = gameObject.GetComponent<mode_interface>();
 		if (mode && mode.enabled)
@@ -79,8 +78,7 @@ public class Main : Singleton<Main>
 
 	public static GameObject SpawnFX(string name, Vector3 pos)
 	{
-		GameObject obj_fx = (GameObject)(Instantiate(Resources.Load("fx/"+name), pos, Quaternion.identity));
-		return obj_fx;
+		return (GameObject)(Instantiate(Resources.Load("fx/"+name), pos, Quaternion.identity));
 	}
 
 	void set_spawn_pos(Car car)

@@ -22,8 +22,7 @@ public class _321GO : MonoBehaviour {
 		// Short initial delay, so the first evolve runs on the next frames and moves the state to
 		// s3.
 		countdown = 0.1f;
-		UIText m = UI.Item<UIText> ("message hud");
-		m.audio.Play ();
+		UI.Item<UIText> ("message hud").audio.Play ();
 	}
 	
 	void evolve()
