@@ -66,7 +66,7 @@ public class CarFx : MonoBehaviour
     void Update()
     {
         float dt= TimeGame.m_dt;
-        // Effects advance with the same fixed step and iteration count as the game clock, so
+        // Effects advance with the same step and iteration count as the game clock, so
         // countdowns follow game time rather than frame time.
         for (int i = 0; i < TimeGame.m_iterations; ++i)
         {
