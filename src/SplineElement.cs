@@ -18,10 +18,10 @@ public abstract class SplineElement : MonoBehaviour
 	/// </summary>
 	internal void update_worldpos_from_splinepos()
 	{
-		float dist = m_spline.DistanceToCursor(m_distanceOnSpline);
-		Vector3 point = m_spline.GetPointOnSegment(dist);
+		float cursor = m_spline.DistanceToCursor(m_distanceOnSpline);
+		Vector3 point = m_spline.GetPointOnSegment(cursor);
 		transform.position = point;
-		transform.rotation = m_spline.GetOrientation(dist);
+		transform.rotation = m_spline.GetOrientation(cursor);
 	}
 
 	internal void stick_to_spline(Vector3 pos)
