@@ -37,7 +37,7 @@ public class CollisionManager : Singleton<CollisionManager> {
 	/// the given direction; false when none qualifies.
 	/// </summary>
 	public bool FindSplineNearby(Vector3 worldpos, Vector3 worldDirection, float margin, out Spline_SplinePointController spline, out float dist_on_spline) {
-		Spline_SplinePointController retconc = null;
+		Spline_SplinePointController nearestSpline = null;
 		float minDist  = float.MaxValue;
 		float distance = 0.0f;
 
@@ -55,15 +55,15 @@ public class CollisionManager : Singleton<CollisionManager> {
 			// crossing curves are ignored.
 			if (Mathf.Abs(Vector3.Dot(tangent, worldDirection)) < 0.999f) continue;
 			if (cursor.z < minDist) {
-				retconc = spl;
+				nearestSpline = spl;
 				minDist = cursor.z;
 				distance = spl.CursorToDistance(cursor.x);
 			}
 		}
 
-		spline = retconc;
+		spline = nearestSpline;
 		dist_on_spline = distance;
-		return retconc != null;
+		return nearestSpline != null;
 	}
 
 	/// <summary>
