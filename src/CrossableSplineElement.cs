@@ -32,14 +32,14 @@ public abstract class CrossableSplineElement : SplineElement
 	{
 		if(m_renderer)
 		{
-			Car player = Main.Instance.m_player; // cache
-			if(player)
+			Car car = Main.Instance.m_player; // cache
+			if(car)
 			{
-				if (player.collidesWith(m_renderer.bounds))
+				if (car.collidesWith(m_renderer.bounds))
 				{
 					if(!f_already_collides_with_player)
 					{
-						NotifyCrossedByCar(player);
+						NotifyCrossedByCar(car);
 						f_already_collides_with_player = true;
 					}
 				}
@@ -48,17 +48,17 @@ public abstract class CrossableSplineElement : SplineElement
 					f_already_collides_with_player = false;
 				}
 			}
-			player = Main.Instance.m_ghost;
-			if(player)
+			car = Main.Instance.m_ghost;
+			if(car)
 			{
-				if (player.collidesWith(m_renderer.bounds))
+				if (car.collidesWith(m_renderer.bounds))
 				{
 					if(!f_already_collides_with_ghost)
 					{
 						// The flag is set before the notification here, unlike the player branch
 						// above.
 						f_already_collides_with_ghost = true;
-						NotifyCrossedByCar(player);
+						NotifyCrossedByCar(car);
 					}
 				}
 				else
