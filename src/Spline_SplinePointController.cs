@@ -123,7 +123,7 @@ public class Spline_SplinePointController : MonoBehaviour {
 		
 		//params
 		int i = Mathf.Clamp((int)cursor, 0, m_definitionPoints.Length - 1);
-		cursor -= (float)i;
+		cursor -= i;
 		float cursor_sq = cursor * cursor;
 		float cursor_cb = cursor_sq * cursor;
 		
@@ -200,7 +200,7 @@ public class Spline_SplinePointController : MonoBehaviour {
 
 		///////////init the spline with definition points
 		for (int i = 0; i<m_definitionPoints.Length; i++) {
-			tmp_lst_points.Add(new SplinePoint(m_definitionPoints[i], (float)i));
+			tmp_lst_points.Add(new SplinePoint(m_definitionPoints[i], i));
 		}
 
 		///////////histerisis
@@ -359,7 +359,7 @@ public class Spline_SplinePointController : MonoBehaviour {
 
 				float collisionPointDistFromStartPoint = reference_segment.GetPointPositionOnSegment (collisionPoint);//distance between start and intersection
 				float normalized_segment_dist = collisionPointDistFromStartPoint / reference_segment.length;
-				float cursor_on_spline = ((float)i) + normalized_segment_dist;
+				float cursor_on_spline = i + normalized_segment_dist;
 				
 				cursorOnSpline = cursor_on_spline;
 				cursorOnSegment = numerator;
@@ -385,7 +385,7 @@ public class Spline_SplinePointController : MonoBehaviour {
 				//compute cursor of intersection				
 				float collisionPointDistFromStartPoint = reference_segment.GetPointPositionOnSegment (intersection);//distance between start and intersection
 				float normalized_segment_dist = collisionPointDistFromStartPoint / reference_segment.length;
-				float cursor_on_spline = ((float)i) + normalized_segment_dist;		
+				float cursor_on_spline = i + normalized_segment_dist;		
 
 				results.Add(cursor_on_spline);
 			}
