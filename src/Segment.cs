@@ -12,7 +12,7 @@ public struct Segment
 	
 	/// <summary>
 	/// Both endpoints are projected to the XY plane first; coincident endpoints give a zero length,
-	/// which the assert rejects before the division below.
+	/// which the assert reports before the division below.
 	/// </summary>
 	public Segment (Vector3 _startPoint3f, Vector3 _endPoint3f)
 	{
