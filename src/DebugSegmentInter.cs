@@ -19,7 +19,7 @@ public class DebugSegmentInter : MonoBehaviour {
 		var s1 = segment1.GetComponent<DebugSegment>().GetSegment();
 		var s2 = segment2.GetComponent<DebugSegment>().GetSegment();
 
-		Vector2 inter; inter = new Vector2();
+		Vector2 inter = new Vector2();
 
 		if(s1.DoesIntersect(s2, ref inter))
 		{

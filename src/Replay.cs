@@ -109,8 +109,7 @@ public class Replay
 
         Debug.Log("record=" + action.ToString());
 
-        ReplayEvent evt;
-        evt = new ReplayEvent();
+        ReplayEvent evt = new ReplayEvent();
         evt.time = (ushort)(TimeGame.m_time * 100);
         evt.action = action; 
         evt.spline_id = get_spline_id(spline);
