@@ -173,14 +173,14 @@ public class SkyOrtho : MonoBehaviour
             int width_texcloud = m_cloudMaterials[cld].mainTexture.width;
             int height_texcloud = m_cloudMaterials[cld].mainTexture.height;
 
-            float scale = (float)height_texcloud / m_SkyBackgroundTextureRect.height;
+            float scale = height_texcloud / m_SkyBackgroundTextureRect.height;
 
             List<int> local_tris = new List<int>();
 
             foreach(CloudInfo ci in m_cloudinfo) {
                 if (ci.id_material != cld) continue;
                 if (ci.layer != layer) continue;
-                float width_center = (float)width_texcloud * scale / (float)height_texcloud;
+                float width_center = width_texcloud * scale / height_texcloud;
                 float height_center = scale;
 
                 float scale0_orthosize = -height_center;

@@ -120,7 +120,7 @@ public class ReplayTracking {
             }
         }
 
-        float rep = Mathf.Clamp01((float)(ticks - timeA) / (float)(timeB-timeA));
+        float rep = Mathf.Clamp01((float)(ticks - timeA) / (timeB-timeA));
         if (float.IsNaN(rep)) {
             rep = 0f;
         }
