@@ -142,8 +142,7 @@ public class UIText : UIBaseItem
         {
             return;
         }
-        Rect r = new Rect(0, 0, 0, 0);
-        r = m_rect;
+        Rect r = m_rect;
         m_bitmap_string_display = m_font.RescaleString(m_bitmap_string_content, new Vector2(r.x, r.y), r.height);
 		// ici la couleur est un paramètre inutile mais indispensable
 		Color col = m_font.TextColor;
