@@ -12,7 +12,7 @@ namespace Catalogue {
 		/// The same constant is used as the encryption key for both load and save; changing it
 		/// makes existing catalogue files unreadable.
 		/// </summary>
-		private static string signup = "YOUR_CATALOG_KEY";
+		private static string password = "YOUR_CATALOG_KEY";
 		public string version;
 		public Good[] goods;
 		
@@ -28,7 +28,7 @@ namespace Catalogue {
 			try {
 				// Any read, decrypt or deserialise error gives null, so callers must handle a
 				// missing catalogue.
-				bytes = Crypto.Decrypt (File.ReadAllBytes (Catalogue.Filename), signup);
+				bytes = Crypto.Decrypt (File.ReadAllBytes (Catalogue.Filename), password);
 				return (Catalogue)BinaryStorage.FromBytes (bytes);
 			} 
 			catch 
@@ -41,7 +41,7 @@ namespace Catalogue {
 		public void save()
 		{
 			// Unlike load, this lets IO and serialisation exceptions propagate.
-			File.WriteAllBytes(Filename, Crypto.Encrypt(BinaryStorage.ToBytes(this), signup));
+			File.WriteAllBytes(Filename, Crypto.Encrypt(BinaryStorage.ToBytes(this), password));
 		}
 		
 		/// <summary>
