@@ -39,12 +39,12 @@ public class ServerSimulation : Singleton<ServerSimulation> {
 
     public static ServerSimulation Instance {
         get { 
-            ServerSimulation ic = ServerSimulation.InstanceIfExists;
-            if (ic) return ic;
+            ServerSimulation instance = ServerSimulation.InstanceIfExists;
+            if (instance) return instance;
             GameObject go = (GameObject) Resources.Load("ServerSim");
-            GameObject ids = (GameObject)(Instantiate(go));
-            ids.name = "ServerSim";
-            return ids.GetComponent<ServerSimulation>();
+            GameObject server = (GameObject)(Instantiate(go));
+            server.name = "ServerSim";
+            return server.GetComponent<ServerSimulation>();
         }
     }
 
